@@ -1,0 +1,71 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using DALROTO.Extractor.Engine.Engines.Log4Net;
+
+namespace Adb.Commander20.Sdk
+{
+    /// <summary>
+    /// Sends one ASCII text command over a new TCP connection per call and returns the reply as
+    /// text.
+    /// </summary>
+    public class AdbTcpSocket : IAdbTcpSocket
+    {
+        /// <summary>
+        /// Opens, uses and disposes a socket on every call, so no connection is kept between
+        /// commands.
+        /// </summary>
+        public string ExecuteCommand(IPEndPoint ipEndPoint, string command)
+        {
+            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, string.Format("ExecuteCommand -->{0} / {1}",ipEndPoint,command));
+
+            using (var clientSocket = new Socket(SocketType.Stream, ProtocolType.Tcp))
+            {
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "ExecuteCommand --> connect...");
+                clientSocket.Connect(ipEndPoint);
+
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, string.Format("ExecuteCommand --> sent command...Local Endpoint {0}", clientSocket.LocalEndPoint));
+
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, string.Format("ExecuteCommand --> sent command...Remote Endpoint{0}", clientSocket.RemoteEndPoint));
+
+                clientSocket.Send(Encoding.ASCII.GetBytes(command));
+
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "ExecuteCommand --> sent command...");
+                // The reply is read once into a buffer sized to the socket's receive buffer;
+                // anything beyond that is not read.
+                byte[] dataReceived = new byte[clientSocket.ReceiveBufferSize];
+                // Must be set before Receive so a silent device cannot block the call for more
+                // than one second.
+                clientSocket.ReceiveTimeout = 1000;
+                try
+                {
+                    clientSocket.Receive(dataReceived);
+                    Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "ExecuteCommand --> receive response...");
+                }
+                catch (SocketException se)
+                {
+                    Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Error, "ExecuteCommand --> " + se.Message+se.StackTrace+se.Source+se.SocketErrorCode+se.TargetSite);
+                }
+              
+                // On timeout or socket error the buffer stays all zeros, so the result trims down
+                // to an empty string.
+                var response = ResultFormatted(dataReceived);
+
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "ExecuteCommand --> formatted response...");
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "ExecuteCommand --> response "+response);
+
+                clientSocket.Close();
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "ExecuteCommand --> close connection...");
+                return response;
+            }
+        }
+
+        private string ResultFormatted(byte[] result)
+        {
+            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, string.Format("ResultFormatted -->{0}",result));
+            // Only leading and trailing newlines and null bytes are stripped, so the unused
+            // zero-filled tail of the buffer disappears.
+            return Encoding.ASCII.GetString(result).Trim('\n', '\r', '\0');
+        }
+    }
+}

@@ -1,0 +1,289 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Diagnostics;
+using System.Text.RegularExpressions;
+using Allania.BodyCam.Sync.Engines.HideVolume;
+using Allania.BodyCam.Sync.Engines.Log4Net;
+using Allania.BodyCam.Sync.ViewModels;
+using Log4Net = Allania.BodyCam.Sync.Engines.Log4Net.Log4NetEngine;
+
+namespace Allania.BodyCam.Sync.Engines.GPS
+{
+    public class GPSEngine
+    {
+
+        private static Regex _rx;
+
+        public GPSEngine()
+        {
+            _rx = new Regex(@"^(\d{4}-\d{2}-\d{2}\s+\d{2}:\d{2}:\d{2})\s+(N|W|E|S)(\d+\.\d+)\s+(N|W|E|S)(\d+\.\d+)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+        }
+        /// <summary>
+        /// Allows you to initialize with a Regex object Useful for unit testing.
+        /// </summary>
+        public GPSEngine(Regex regex)
+        {
+            _rx = regex;
+        }
+        public static string GetGPSRawData(IDeviceFileViewModel device)
+        {
+            var gpsFileData = new StringBuilder();
+
+            try
+            {
+                device.DeviceFileStatisticsModel.DeviceGPSFiles.ToList()
+                .ForEach(f => gpsFileData.Append(HideVolumeEngine.ReadDataFile(f))
+                      );
+            }
+            catch (Exception e)
+            {
+                throw e;
+            }
+            return gpsFileData.ToString();
+        }
+        public static string[] ParseGPSData(string deviceData, DateTime startTime, DateTime endTime)
+        {
+            _rx = new Regex(@"^(\d{4}-\d{2}-\d{2}\s+\d{2}:\d{2}:\d{2})\s+(N|W|E|S)(\d+\.\d+)\s+(N|W|E|S)(\d+\.\d+)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+            List<string> result = new List<string>();
+
+
+            if (deviceData == string.Empty)
+            {
+                return result.ToArray();
+            }
+
+            var lines = Regex.Split(deviceData, "\r\n |\r |\n");
+            foreach (var line in lines)
+            {
+                var match = _rx.Match(line);
+                if (match.Success)
+                {
+                    var current = DateTime.Parse(match.Groups[1].Value.Replace(' ', 'T'));
+                    if (!(current < startTime || current > endTime))
+                    {
+                        string long1 = "";
+                        string lat1 = "";
+
+                        if (match.Groups[2].Value == "N")
+                        {
+                            lat1 = match.Groups[3].Value.ToString();
+                            if (match.Groups[4].Value == "W")
+                            {
+                                long1 = "-" + match.Groups[5].Value.ToString();
+                            }
+                            else
+                            {
+                                long1 = match.Groups[5].Value.ToString();
+                            }
+                        }
+                        else if (match.Groups[2].Value == "S")
+                        {
+                            lat1 = "-" + match.Groups[3].Value.ToString();
+                            if (match.Groups[4].Value == "W")
+                            {
+                                long1 = "-" + match.Groups[5].Value.ToString();
+                            }
+                            else
+                            {
+                                long1 = match.Groups[5].Value.ToString();
+                            }
+                        }
+                        else if (match.Groups[2].Value == "W")
+                        {
+                            long1 = "-" + match.Groups[3].Value.ToString();
+                            lat1 = match.Groups[5].Value.ToString();
+                        }
+                        else if (match.Groups[2].Value == "E")
+                        {
+                            long1 = match.Groups[3].Value.ToString();
+                            lat1 = match.Groups[5].Value.ToString();
+                        }
+
+                        TimeSpan span = current - startTime;
+                        if (span.Ticks % 2 != 0)
+                        {
+                            span.Subtract(new TimeSpan(0, 0, 1));
+                        }
+
+                        var gps = $"\"({span.Hours:00}:{span.Minutes:00}:{span.Seconds:00},\\\"({long1:0.000000},{lat1:0.000000})\\\")\"";
+                        result.Add(gps);
+                    }
+                }
+            }
+
+            return result.ToArray();
+        }
+
+
+        /// <summary>
+        ///  For Halo
+        /// </summary>
+        public static string[] ParseHaloGPSData(string deviceData, DateTime startTime, DateTime endTime)
+        {
+            try
+            {
+                List<string> result = new List<string>();
+
+
+                if (deviceData == string.Empty)
+                {
+                    return result.ToArray();
+                }
+
+                var lines = Regex.Split(deviceData, "\r\n|\r|\n");
+                foreach (var line in lines)
+                {
+                    Trace.WriteLine("-->" + line);
+                    var lineItems = line.Split(';');
+                    Trace.WriteLine(lineItems.Length);
+                    if (lineItems.Length >= 4)
+                    {
+                        Trace.WriteLine(lineItems[0]);
+                        Trace.WriteLine(lineItems[1]);
+                        Trace.WriteLine(lineItems[2]);
+                        Trace.WriteLine(lineItems[3]);
+
+
+                        var current = DateTime.Parse(lineItems[3].Replace(' ', 'T'));
+                        if (!(current < startTime || current > endTime))
+                        {
+                            string lat = "";
+                            string long1 = "";
+                            if (lineItems[1].Substring(0, 1) == "+")
+                            {
+                                long1 = lineItems[1].Replace("+", "");
+                            }
+                            else
+                            {
+                                long1 = lineItems[1];
+                            }
+
+                            if (lineItems[2].Substring(0, 1) == "+")
+                            {
+                                lat = lineItems[2].Replace("+", "");
+                            }
+                            else
+                            {
+                                lat = lineItems[2];
+                            }
+                            TimeSpan span = current - startTime;
+                            if (span.Ticks % 2 != 0)
+                            {
+                                span.Subtract(new TimeSpan(0, 0, 1));
+                            }
+
+                            var gps = $"\"({span.Hours:00}:{span.Minutes:00}:{span.Seconds:00},\\\"({lat:0.000000},{long1:0.000000})\\\")\"";
+                            result.Add(gps);
+                        }
+                    }
+                }
+                return result.ToArray();
+            }
+            catch (Exception e)
+            {
+                Trace.WriteLine(e.StackTrace);
+                return new List<string>().ToArray();
+            }
+          
+        }
+
+
+        /// <summary>
+        /// For Fenix
+        /// </summary>
+        public static string[] ParseFenixGPSData(string deviceData, DateTime startTime, DateTime endTime)
+        {
+            try
+            {
+                _rx = new Regex(@"^(\d{2}/\d{2}/\d{4}\s+\d{2}:\d{2}:\d{2})\s+\s+(\d+\.\d+)(N|W|E|S)\s+(\d+\.\d+)(N|W|E|S)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+                List<string> result = new List<string>();
+
+
+                if (deviceData == string.Empty)
+                {
+                    return result.ToArray();
+                }
+
+                var previousTime = "";
+                var lines = Regex.Split(deviceData, "\r\n|\r|\n");
+                foreach (var line in lines)
+                {
+                    var match = _rx.Match(line);
+                    if (match.Success)
+                    {
+                        if (previousTime == match.Groups[1].Value)
+                            continue;
+
+                        var current = DateTime.Parse(match.Groups[1].Value);
+                        if (!(current < startTime || current > endTime))
+                        {
+                            string long1 = "";
+                            string lat1 = "";
+
+                            if (match.Groups[3].Value == "N")
+                            {
+                                lat1 = match.Groups[2].Value.ToString();
+                                if (match.Groups[5].Value == "W")
+                                {
+                                    long1 = "-" + match.Groups[4].Value.ToString();
+                                }
+                                else
+                                {
+                                    long1 = match.Groups[4].Value.ToString();
+                                }
+                            }
+                            else if (match.Groups[3].Value == "S")
+                            {
+                                lat1 = "-" + match.Groups[2].Value.ToString();
+                                if (match.Groups[5].Value == "W")
+                                {
+                                    long1 = "-" + match.Groups[4].Value.ToString();
+                                }
+                                else
+                                {
+                                    long1 = match.Groups[4].Value.ToString();
+                                }
+                            }
+                            else if (match.Groups[3].Value == "W")
+                            {
+                                long1 = "-" + match.Groups[2].Value.ToString();
+                                lat1 = match.Groups[4].Value.ToString();
+                            }
+                            else if (match.Groups[3].Value == "E")
+                            {
+                                long1 = match.Groups[2].Value.ToString();
+                                lat1 = match.Groups[4].Value.ToString();
+                            }
+
+                            TimeSpan span = current - startTime;
+                            if (span.Ticks % 2 != 0)
+                            {
+                                span.Subtract(new TimeSpan(0, 0, 1));
+                            }
+
+                            var gps = string.Format("\"({0:00}:{1:00}:{2:00},\\\"({3:0.000000},{4:0.000000})\\\")\"", span.Hours,
+                                                                                                                                  span.Minutes,
+                                                                                                                                      span.Seconds,
+                                                                                                                                          long1,
+                                                                                                                                          lat1);
+                            previousTime = match.Groups[1].Value;
+                            result.Add(gps);
+
+                        }
+                    }
+                }
+
+                return result.ToArray();
+            }
+            catch (Exception e)
+            {
+                Trace.WriteLine(e.StackTrace);
+                return new List<string>().ToArray();
+            }
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using log4net;
+using System.Reflection;
+using log4net.Repository.Hierarchy;
+
+namespace Allania.BodyCam.Sync.Engines.Log4Net
+{
+    public class Log4NetEngine
+    {
+        private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+        #region Property
+        public enum LogType
+        {
+            Info = 0,
+            Warning,
+            Error
+        }
+        #endregion
+
+        #region Method
+        public static void WriteLog4Net(LogType logType, string message)
+        {
+
+            if (logType == LogType.Info)
+            {
+                log.Info(message);
+            }
+            else if (logType == LogType.Warning)
+            {
+                log.Warn(message);
+            }
+            else if (logType == LogType.Error)
+            {
+                log.Error(message);
+            }
+        }
+
+        #endregion
+
+    }
+}
