@@ -2,9 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using DALROTO.Extractor.Engine.ViewModels;
+using Allania.BodyCam.Sync.ViewModels;
 
-namespace DALROTO.Extractor.Engine.ViewModels
+namespace Allania.BodyCam.Sync.ViewModels
 {
     /// <summary>
     /// On-screen state of one camera attached for offload. Every property with a backing field

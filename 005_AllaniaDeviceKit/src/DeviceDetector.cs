@@ -1,5 +1,6 @@
 using Microsoft.Win32;
 using System;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace Allania.DeviceKit
@@ -28,6 +29,69 @@ namespace Allania.DeviceKit
         internal DriveChangedEventArgs(String drive)
         {
             Drive = drive;
+        }
+    }
+
+    /// <summary>
+    /// A hidden window that receives the system's WM_DEVICECHANGE broadcasts and turns the arrival
+    /// and removal of a volume into DriveArrived and DriveRemoved with the drive, such as "E:\".
+    /// </summary>
+    internal class DeviceDetector : NativeWindow, IDisposable
+    {
+        private const int WM_DEVICECHANGE = 0x0219;
+        private const int DBT_DEVICEARRIVAL = 0x8000;
+        private const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
+        private const int DBT_DEVTYP_VOLUME = 0x00000002;
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct DEV_BROADCAST_VOLUME
+        {
+            public int dbcv_size;
+            public int dbcv_devicetype;
+            public int dbcv_reserved;
+            public int dbcv_unitmask;
+            public short dbcv_flags;
+        }
+
+        internal event EventHandler<DriveChangedEventArgs> DriveArrived;
+        internal event EventHandler<DriveChangedEventArgs> DriveRemoved;
+
+        internal DeviceDetector()
+        {
+            CreateHandle(new CreateParams());
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            OnDeviceChange(m);
+            base.WndProc(ref m);
+        }
+
+        internal void OnDeviceChange(Message m)
+        {
+            var eventType = m.WParam.ToInt32();
+            if (m.Msg != WM_DEVICECHANGE || (eventType != DBT_DEVICEARRIVAL && eventType != DBT_DEVICEREMOVECOMPLETE) || m.LParam == IntPtr.Zero)
+            {
+                return;
+            }
+            var volume = (DEV_BROADCAST_VOLUME)Marshal.PtrToStructure(m.LParam, typeof(DEV_BROADCAST_VOLUME));
+            if (volume.dbcv_devicetype != DBT_DEVTYP_VOLUME)
+            {
+                return;
+            }
+            for (var unit = 0; unit < 26; unit++)
+            {
+                if ((volume.dbcv_unitmask & (1 << unit)) != 0)
+                {
+                    var args = new DriveChangedEventArgs((char)('A' + unit) + ":\\");
+                    (eventType == DBT_DEVICEARRIVAL ? DriveArrived : DriveRemoved)?.Invoke(this, args);
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            DestroyHandle();
         }
     }
 }

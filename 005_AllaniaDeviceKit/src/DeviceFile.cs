@@ -18,11 +18,11 @@ namespace Allania.DeviceKit
         public DateTime LastUpdateTime => GetTime(_fi.fstud, _fi.fstuc, _fi.fstuutc);
         public DateTime CreationTime => GetTime(_fi.fstcd, _fi.fstcc, _fi.fstcutc);
 
-        public Device Device { get; private set; }
+        public VisionDevice Device { get; private set; }
 
         public event EventHandler<DeviceFileImportEventArgs> ImportProgress;
 
-        internal DeviceFile(Device device, DeviceFileInfo fi, int index)
+        internal DeviceFile(VisionDevice device, DeviceFileInfo fi, int index)
         {
             _fi = fi;
             Device = device;

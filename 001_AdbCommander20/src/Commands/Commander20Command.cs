@@ -1,5 +1,5 @@
 using System.Linq;
-using DALROTO.Extractor.Engine.Engines.Log4Net;
+using Allania.BodyCam.Sync.Engines.Log4Net;
 
 namespace Adb.Commander20.Commands
 {
@@ -26,7 +26,7 @@ namespace Adb.Commander20.Commands
                 this.Value = string.Format(value, paramsStrings);
             }
 
-            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "Commander20Command --> " + this.Value);
+            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Commander20Command --> " + this.Value);
         }
 
         public string Value { get; set; }

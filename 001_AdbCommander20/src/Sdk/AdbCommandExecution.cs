@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 using SharpAdbClient;
 using SharpAdbClient.DeviceCommands;
 using System;
-using DALROTO.Extractor.Engine.Engines.Log4Net;
+using Allania.BodyCam.Sync.Engines.Log4Net;
 
 namespace Adb.Commander20.Sdk
 {
@@ -20,7 +20,7 @@ namespace Adb.Commander20.Sdk
         /// </summary>
         public string ExecuteCommand(IAdbClient adbClient, DeviceData device, string command)
         {
-            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Informational, String.Format("ExecuteCommand -->{0} / {1} / {2}", adbClient, device, command));
+            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, String.Format("ExecuteCommand -->{0} / {1} / {2}", adbClient, device, command));
 
             try
             {
@@ -43,7 +43,7 @@ namespace Adb.Commander20.Sdk
         /// </summary>
         public string ExecuteCommand(IAdbClient adbClient, DeviceData device, Commander20Command command)
         {
-            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Informational, String.Format("ExecuteCommand -->{0} / {1} / {2}", adbClient, device, command));
+            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, String.Format("ExecuteCommand -->{0} / {1} / {2}", adbClient, device, command));
             return this.ExecuteCommand(adbClient, device, command.Value);
         }
 
@@ -53,7 +53,7 @@ namespace Adb.Commander20.Sdk
         /// </summary>
         public string ExecuteShellCommand(DeviceData device, string command)
         {
-            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Informational, String.Format("ExecuteShellCommand -->{0} / {1}", device, command));
+            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, String.Format("ExecuteShellCommand -->{0} / {1}", device, command));
             try
             {
                 ConsoleOutputReceiver receiver = new ConsoleOutputReceiver();
@@ -70,7 +70,7 @@ namespace Adb.Commander20.Sdk
 
         public string ExecuteShellCommand(DeviceData device, Commander20Command command)
         {
-            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Informational, String.Format("ExecuteShellCommand -->{0} / {1}", device, command));
+            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, String.Format("ExecuteShellCommand -->{0} / {1}", device, command));
             return this.ExecuteShellCommand(device, command.Value);
         }
 
@@ -81,7 +81,7 @@ namespace Adb.Commander20.Sdk
         public string ExecuteRemoteRootCommand(IAdbClient adbClient, DeviceData device, Commander20Command command)
         {
             // The log label reads ExecuteCommand, so root calls cannot be told apart in the log.
-            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Informational, String.Format("ExecuteCommand -->{0} / {1} / {2}", adbClient, device, command));
+            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, String.Format("ExecuteCommand -->{0} / {1} / {2}", adbClient, device, command));
             ConsoleOutputReceiver receiver = new ConsoleOutputReceiver();
             adbClient.ExecuteRemoteCommand(command.Value, device, receiver);
             return receiver.ToString();

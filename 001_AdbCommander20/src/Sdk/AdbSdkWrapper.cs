@@ -5,10 +5,11 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Resources;
+using Adb.Commander20.Base;
 using Adb.Commander20.Commands;
 using Newtonsoft.Json;
 using SharpAdbClient;
-using DALROTO.Extractor.Engine.Engines.Log4Net;
+using Allania.BodyCam.Sync.Engines.Log4Net;
 using TimeZoneConverter;
 
 namespace Adb.Commander20.Sdk
@@ -627,7 +628,8 @@ namespace Adb.Commander20.Sdk
                     {
                         if (Broadcast(device))
                         {
-
+                            int localPort = Forward(device);
+                            _currentPort = localPort;
                             IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
                             this._adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetFlightModeInfo.Value.Replace("{0}", cmd20Information.IsFlight));
                             this._deviceForwardPort--;

@@ -1,7 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using DALROTO.Extractor.Engine.Engines.Log4Net;
+using Allania.BodyCam.Sync.Engines.Log4Net;
 
 namespace Adb.Commander20.Sdk
 {
@@ -17,20 +17,20 @@ namespace Adb.Commander20.Sdk
         /// </summary>
         public string ExecuteCommand(IPEndPoint ipEndPoint, string command)
         {
-            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, string.Format("ExecuteCommand -->{0} / {1}",ipEndPoint,command));
+            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, string.Format("ExecuteCommand -->{0} / {1}",ipEndPoint,command));
 
             using (var clientSocket = new Socket(SocketType.Stream, ProtocolType.Tcp))
             {
-                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "ExecuteCommand --> connect...");
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "ExecuteCommand --> connect...");
                 clientSocket.Connect(ipEndPoint);
 
-                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, string.Format("ExecuteCommand --> sent command...Local Endpoint {0}", clientSocket.LocalEndPoint));
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, string.Format("ExecuteCommand --> sent command...Local Endpoint {0}", clientSocket.LocalEndPoint));
 
-                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, string.Format("ExecuteCommand --> sent command...Remote Endpoint{0}", clientSocket.RemoteEndPoint));
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, string.Format("ExecuteCommand --> sent command...Remote Endpoint{0}", clientSocket.RemoteEndPoint));
 
                 clientSocket.Send(Encoding.ASCII.GetBytes(command));
 
-                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "ExecuteCommand --> sent command...");
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "ExecuteCommand --> sent command...");
                 // The reply is read once into a buffer sized to the socket's receive buffer;
                 // anything beyond that is not read.
                 byte[] dataReceived = new byte[clientSocket.ReceiveBufferSize];
@@ -40,7 +40,7 @@ namespace Adb.Commander20.Sdk
                 try
                 {
                     clientSocket.Receive(dataReceived);
-                    Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "ExecuteCommand --> receive response...");
+                    Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "ExecuteCommand --> receive response...");
                 }
                 catch (SocketException se)
                 {
@@ -51,18 +51,18 @@ namespace Adb.Commander20.Sdk
                 // to an empty string.
                 var response = ResultFormatted(dataReceived);
 
-                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "ExecuteCommand --> formatted response...");
-                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "ExecuteCommand --> response "+response);
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "ExecuteCommand --> formatted response...");
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "ExecuteCommand --> response "+response);
 
                 clientSocket.Close();
-                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, "ExecuteCommand --> close connection...");
+                Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "ExecuteCommand --> close connection...");
                 return response;
             }
         }
 
         private string ResultFormatted(byte[] result)
         {
-            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Information, string.Format("ResultFormatted -->{0}",result));
+            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, string.Format("ResultFormatted -->{0}",result));
             // Only leading and trailing newlines and null bytes are stripped, so the unused
             // zero-filled tail of the buffer disappears.
             return Encoding.ASCII.GetString(result).Trim('\n', '\r', '\0');

@@ -21,7 +21,7 @@ namespace DALROTO.Middleware.GlobalConfigurationManager.Securities
 
         public string DecryptText(string input, string password)
         {
-            var toDecryptOutput = Encoding.UTF8.GetString(Convert.FromBase64String(""));
+            var toDecryptOutput = Encoding.UTF8.GetString(Convert.FromBase64String("QUVTX0lWX1BMQUNFSE9MRA=="));
             return Decrypt(input, toDecryptOutput, password);
         }
 
