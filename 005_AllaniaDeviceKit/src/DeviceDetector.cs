@@ -36,7 +36,7 @@ namespace Allania.DeviceKit
     /// A hidden window that receives the system's WM_DEVICECHANGE broadcasts and turns the arrival
     /// and removal of a volume into DriveArrived and DriveRemoved with the drive, such as "E:\".
     /// </summary>
-    internal class DeviceDetector : NativeWindow, IDisposable
+    internal class DeviceDetector : NativeWindow
     {
         private const int WM_DEVICECHANGE = 0x0219;
         private const int DBT_DEVICEARRIVAL = 0x8000;
@@ -58,7 +58,7 @@ namespace Allania.DeviceKit
 
         internal DeviceDetector()
         {
-            CreateHandle(new CreateParams());
+            CreateHandle(new CreateParams { Caption = GetType().FullName });
         }
 
         protected override void WndProc(ref Message m)
@@ -87,11 +87,6 @@ namespace Allania.DeviceKit
                     (eventType == DBT_DEVICEARRIVAL ? DriveArrived : DriveRemoved)?.Invoke(this, args);
                 }
             }
-        }
-
-        public void Dispose()
-        {
-            DestroyHandle();
         }
     }
 }

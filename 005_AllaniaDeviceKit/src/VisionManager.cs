@@ -7,14 +7,14 @@ namespace Allania.DeviceKit
     /// Lists the attached cameras and tells of cameras that come and go and of drives that are
     /// mounted and dismounted.
     /// </summary>
-    public class VisionManager : IDisposable
+    public class VisionManager
     {
         public event EventHandler DeviceInserted;
         public event EventHandler DeviceRemoved;
         public event EventHandler<DeviceMountedEventArgs> DeviceMounted;
         public event EventHandler<DeviceMountedEventArgs> DeviceDismounted;
 
-        private readonly DeviceDetector _detector;
+        internal readonly DeviceDetector _detector;
 
         public VisionManager()
         {
@@ -43,11 +43,6 @@ namespace Allania.DeviceKit
             {
                 DeviceInserted?.Invoke(come, EventArgs.Empty);
             }
-        }
-
-        public void Dispose()
-        {
-            _detector.Dispose();
         }
     }
 }
