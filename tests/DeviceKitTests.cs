@@ -107,21 +107,26 @@ namespace AllaniaBodyCamSync.Tests
         }
 
         [Fact]
-        public void A_volume_arrival_or_removal_message_gives_its_drive()
+        public void Device_change_messages_give_the_drive_mounted_or_dismounted_and_scan_for_cameras()
         {
             var manager = new VisionManager();
             var mounted = new List<string>();
             var dismounted = new List<string>();
+            var inserted = new List<VisionDevice>();
             manager.DeviceMounted += (s, e) => mounted.Add(e.Drive);
             manager.DeviceDismounted += (s, e) => dismounted.Add(e.Drive);
+            manager.DeviceInserted += (s, e) => inserted.Add((VisionDevice)s);
 
             Send(manager, 0x8000, 2, 1 << 4);
             Send(manager, 0x8004, 2, 1 << 5);
             Send(manager, 0x8000, 5, 1 << 6);
-            Send(manager, 0x0007, 2, 1 << 7);
+            Assert.Empty(inserted);
+            PlugCamera("222222", "B3", "Vision");
+            Send(manager, 0x0007, 0, 0);
 
             Assert.Equal(new[] { "E:\\" }, mounted);
             Assert.Equal(new[] { "F:\\" }, dismounted);
+            Assert.Equal("222222", inserted.Single().SerialId);
         }
 
         private static void Send(VisionManager manager, int eventType, int deviceType, int unitMask)

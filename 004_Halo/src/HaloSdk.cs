@@ -12,8 +12,9 @@ using System.Threading;
 namespace Halo
 {
     /// <summary>
-    /// The Halo SDK over its native interop. A watcher asks every second for the first available
-    /// camera and raises OnDeviceDetected and OnDeviceRemoved when one comes or goes.
+    /// The Halo SDK over its native interop. A watcher asks every second, from a second after
+    /// construction so that the creator can subscribe first, for the first available camera and
+    /// raises OnDeviceDetected and OnDeviceRemoved when one comes or goes.
     /// </summary>
     public class HaloSdk : IHaloSdk
     {
@@ -35,7 +36,7 @@ namespace Halo
         {
             _interop = interop;
             CurrentDeviceId = -1;
-            _watcher = new Timer(_ => WatchDevices(), null, 0, 1000);
+            _watcher = new Timer(_ => WatchDevices(), null, 1000, 1000);
         }
 
         public int CurrentDeviceId { get; private set; }

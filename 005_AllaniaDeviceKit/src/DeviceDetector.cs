@@ -34,13 +34,15 @@ namespace Allania.DeviceKit
 
     /// <summary>
     /// A hidden window that receives the system's WM_DEVICECHANGE broadcasts and turns the arrival
-    /// and removal of a volume into DriveArrived and DriveRemoved with the drive, such as "E:\".
+    /// and removal of a volume into DriveArrived and DriveRemoved with the drive, such as "E:\",
+    /// and any other change of the attached devices into DevicesChanged.
     /// </summary>
     internal class DeviceDetector : NativeWindow
     {
         private const int WM_DEVICECHANGE = 0x0219;
         private const int DBT_DEVICEARRIVAL = 0x8000;
         private const int DBT_DEVICEREMOVECOMPLETE = 0x8004;
+        private const int DBT_DEVNODES_CHANGED = 0x0007;
         private const int DBT_DEVTYP_VOLUME = 0x00000002;
 
         [StructLayout(LayoutKind.Sequential)]
@@ -55,6 +57,7 @@ namespace Allania.DeviceKit
 
         internal event EventHandler<DriveChangedEventArgs> DriveArrived;
         internal event EventHandler<DriveChangedEventArgs> DriveRemoved;
+        internal event EventHandler DevicesChanged;
 
         internal DeviceDetector()
         {
@@ -70,6 +73,10 @@ namespace Allania.DeviceKit
         internal void OnDeviceChange(Message m)
         {
             var eventType = m.WParam.ToInt32();
+            if (m.Msg == WM_DEVICECHANGE && eventType == DBT_DEVNODES_CHANGED)
+            {
+                DevicesChanged?.Invoke(this, EventArgs.Empty);
+            }
             if (m.Msg != WM_DEVICECHANGE || (eventType != DBT_DEVICEARRIVAL && eventType != DBT_DEVICEREMOVECOMPLETE) || m.LParam == IntPtr.Zero)
             {
                 return;

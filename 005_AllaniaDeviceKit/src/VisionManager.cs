@@ -4,8 +4,8 @@ using System.Linq;
 namespace Allania.DeviceKit
 {
     /// <summary>
-    /// Lists the attached cameras and tells of cameras that come and go and of drives that are
-    /// mounted and dismounted.
+    /// Lists the attached cameras and tells of cameras that come and go (scanning again whenever
+    /// the system's devices change) and of drives that are mounted and dismounted.
     /// </summary>
     public class VisionManager
     {
@@ -22,6 +22,7 @@ namespace Allania.DeviceKit
             _detector = new DeviceDetector();
             _detector.DriveArrived += (s, e) => DeviceMounted?.Invoke(this, new DeviceMountedEventArgs(e.Drive));
             _detector.DriveRemoved += (s, e) => DeviceDismounted?.Invoke(this, new DeviceMountedEventArgs(e.Drive));
+            _detector.DevicesChanged += (s, e) => ScanDevices();
         }
 
         public VisionDevice[] Devices { get; private set; }
