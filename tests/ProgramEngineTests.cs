@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Allania.BodyCam.Sync;
 using Allania.BodyCam.Sync.Engines.FileSystem;
 using Allania.BodyCam.Sync.Engines.GPS;
 using Allania.BodyCam.Sync.Engines.HideVolume;
@@ -102,6 +105,28 @@ namespace AllaniaBodyCamSync.Tests
         }
 
         [Fact]
+        public void The_shared_list_enumerates_a_snapshot_while_it_is_changed_and_announces_changes()
+        {
+            var list = new ObservableImmutableList<VolumeInfo>();
+            var changes = new List<NotifyCollectionChangedAction>();
+            list.CollectionChanged += (s, e) => changes.Add(e.Action);
+            list.Add(new VolumeInfo { GUID = "A" });
+            list.Add(new VolumeInfo { GUID = "B" });
+
+            var seen = new List<string>();
+            foreach (var volume in list)
+            {
+                seen.Add(volume.GUID);
+                list.RemoveAll(v => v.GUID == volume.GUID);
+            }
+
+            Assert.Equal(new[] { "A", "B" }, seen);
+            Assert.Equal(0, list.Count);
+            Assert.Equal(0, list.RemoveAll(v => true));
+            Assert.Equal(new[] { NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Reset, NotifyCollectionChangedAction.Reset }, changes.ToArray());
+        }
+
+        [Fact]
         public void Settings_are_decrypted_from_AesEncrypter_text()
         {
             var encrypted = AesEncrypter.EncryptUsingCBC("file-server-user");
@@ -129,6 +154,7 @@ namespace AllaniaBodyCamSync.Tests
             Assert.Matches(@"^BODYCAM_FILES\\123456\\\d{4}-\d{2}-\d{2}_\d{2}-\d{2}-\d{2}$", withoutBadge);
             Assert.True(Directory.Exists(drive + withBadge));
             Assert.True(Directory.Exists(drive + withoutBadge));
+            Directory.Delete(drive, true);
         }
 
         [Fact]
