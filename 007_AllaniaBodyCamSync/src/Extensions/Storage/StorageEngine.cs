@@ -67,21 +67,16 @@ namespace Allania.BodyCam.Sync.Extensions.Storage
                         }
                     }
                 }
-                catch (Exception ex) when (Directory.Exists(drive))
+                catch (Exception ex)
                 {
+                    if (!Directory.Exists(drive))
+                    {
+                        disconnected = true;
+                        WriteDeviceLog(device, "The camera was disconnected while " + name + " was copied.");
+                        break;
+                    }
                     device.UnknownErrorCount += 1;
                     WriteDeviceLog(device, "Unable to copy file " + name + ": " + ex.Message);
-                }
-                catch (Exception)
-                {
-                }
-
-                if (!Directory.Exists(drive))
-                {
-                    disconnected = true;
-                    WriteDeviceLog(device, "The camera was disconnected while " + name + " was copied.");
-                    Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Warning, "Device " + device.DeviceId + " disconnected during the copy.");
-                    break;
                 }
                 device.DeviceTotalProgression = ++done;
             }
