@@ -5,7 +5,6 @@
 using Halo.Command;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Halo.Wrapper
 {

@@ -342,7 +342,7 @@ namespace SharpAdbClient
         }
     }
 
-    public interface IDeviceMonitor : IDisposable
+    public interface IDeviceMonitor
     {
         event EventHandler<DeviceDataEventArgs> DeviceConnected;
         event EventHandler<DeviceDataEventArgs> DeviceDisconnected;
@@ -407,11 +407,6 @@ namespace SharpAdbClient
                 // The server went away; Start connects again.
                 socket.Dispose();
             }
-        }
-
-        public void Dispose()
-        {
-            _socket.Dispose();
         }
     }
 }
