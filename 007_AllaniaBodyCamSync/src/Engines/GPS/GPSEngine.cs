@@ -94,12 +94,12 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                         else if (match.Groups[2].Value == "W")
                         {
                             long1 = "-" + match.Groups[3].Value.ToString();
-                            lat1 = match.Groups[5].Value.ToString();
+                            lat1 = (match.Groups[4].Value == "S" ? "-" : "") + match.Groups[5].Value.ToString();
                         }
                         else if (match.Groups[2].Value == "E")
                         {
                             long1 = match.Groups[3].Value.ToString();
-                            lat1 = match.Groups[5].Value.ToString();
+                            lat1 = (match.Groups[4].Value == "S" ? "-" : "") + match.Groups[5].Value.ToString();
                         }
 
                         TimeSpan span = current - startTime;
@@ -251,12 +251,12 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                             else if (match.Groups[3].Value == "W")
                             {
                                 long1 = "-" + match.Groups[2].Value.ToString();
-                                lat1 = match.Groups[4].Value.ToString();
+                                lat1 = (match.Groups[5].Value == "S" ? "-" : "") + match.Groups[4].Value.ToString();
                             }
                             else if (match.Groups[3].Value == "E")
                             {
                                 long1 = match.Groups[2].Value.ToString();
-                                lat1 = match.Groups[4].Value.ToString();
+                                lat1 = (match.Groups[5].Value == "S" ? "-" : "") + match.Groups[4].Value.ToString();
                             }
 
                             TimeSpan span = current - startTime;
