@@ -50,7 +50,10 @@ namespace AllaniaBodyCamSync.Tests
         }
     }
 
-    [CollectionDefinition("Adb")]
+    /// <summary>
+    /// Runs apart from the other collections: the time test switches the process's time zone.
+    /// </summary>
+    [CollectionDefinition("Adb", DisableParallelization = true)]
     public class AdbCollection : ICollectionFixture<AdbServerFixture>
     {
     }
@@ -131,6 +134,20 @@ namespace AllaniaBodyCamSync.Tests
         [Fact]
         public void The_time_syncs_with_the_time_zone_and_in_milliseconds()
         {
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.True(_adb.Wrapper.SyncDeviceLocaleTime(AdbServerFixture.Serial));
+                Assert.Equal("Europe/Berlin", _adb.Server.Shell["persist.sys.timezone"]);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+
             var before = DateTimeOffset.UtcNow.ToUnixTimeSeconds() * 1000;
             Assert.True(_adb.Wrapper.SyncDeviceLocaleTime(AdbServerFixture.Serial));
             Assert.Equal("1", _adb.Server.Shell["auto_time"]);
@@ -139,6 +156,12 @@ namespace AllaniaBodyCamSync.Tests
 
             _adb.Wrapper.GetDeviceInformation(AdbServerFixture.Serial);
             Assert.True(_adb.Wrapper.SyncDeviceLocaleTimeWithAdb());
+            Assert.Equal(DateTime.Now.ToString("MMddHHmmyyyy").Substring(0, 4), Camera("Time").Substring(0, 4));
+
+            _adb.Server.Camera["Time"] = "unset";
+            _adb.Server.Mounted = false;
+            _adb.Wrapper.SyncTime();
+            Assert.False(_adb.Server.Mounted);
             Assert.Equal(DateTime.Now.ToString("MMddHHmmyyyy").Substring(0, 4), Camera("Time").Substring(0, 4));
         }
 

@@ -42,7 +42,7 @@ namespace AllaniaBodyCamSync.Tests
         public void ThirdEye_and_Vision_GPS_keeps_points_in_the_window_with_their_hemisphere_signs()
         {
             var points = GPSEngine.ParseGPSData(
-                "2025-01-01 12:00:10 N25.123456 W080.654321\r\n2025-01-01 13:00:00 N25.1 E080.2\n2025-01-01 12:01:20 S33.5 E151.2\nno fix\n2025-01-01 12:02:00 W070.1 N10.5\n2025-01-01 12:03:00 W058.381592 S34.603722",
+                "2025-01-01 12:00:10 N25.123456 W080.654321\r\n2025-01-01 13:00:00 N25.1 E080.2\n2025-01-01 12:01:20 S33.5 E151.2\nno fix\n2025-13-01 12:01:30 N1.0 E1.0\n2025-01-01 12:02:00 W070.1 N10.5\n2025-01-01 12:03:00 W058.381592 S34.603722",
                 Start, End);
             Assert.Equal(new[]
             {
@@ -57,7 +57,7 @@ namespace AllaniaBodyCamSync.Tests
         [Fact]
         public void Halo_GPS_keeps_points_in_the_window_and_drops_plus_signs()
         {
-            var points = GPSEngine.ParseHaloGPSData("1;+121.5;+25.1;2025-01-01 12:00:05\n2;-70.25;-33.4;2025-01-01 12:00:06\n3;+1.0;+2.0;2025-01-01 11:59:59\nshort;line", Start, End);
+            var points = GPSEngine.ParseHaloGPSData("1;+121.5;+25.1;2025-01-01 12:00:05\n2;-70.25;-33.4;2025-01-01 12:00:06\n3;+1.0;+2.0;2025-01-01 11:59:59\n4;;+25.1;2025-01-01 12:00:07\n5;+1.0;+2.0;not a date\nshort;line", Start, End);
             Assert.Equal(new[] { "\"(00:00:05,\\\"(25.1,121.5)\\\")\"", "\"(00:00:06,\\\"(-33.4,-70.25)\\\")\"" }, points);
         }
 
@@ -69,7 +69,7 @@ namespace AllaniaBodyCamSync.Tests
             try
             {
                 var points = GPSEngine.ParseFenixGPSData(
-                    "01/01/2025 12:00:07  25.5N  80.25W\n01/01/2025 12:00:07  25.6N  80.26W\n01/01/2025 12:00:09  33.5S  151.2E\n01/01/2025 13:00:00  1.0N  1.0E\n01/01/2025 12:00:11  70.250000W 12.500000S",
+                    "01/01/2025 12:00:07  25.5N  80.25W\n01/01/2025 12:00:07  25.6N  80.26W\n01/01/2025 12:00:09  33.5S  151.2E\n13/45/2025 12:00:10  1.0N  1.0E\n01/01/2025 13:00:00  1.0N  1.0E\n01/01/2025 12:00:11  70.250000W 12.500000S",
                     Start, End);
                 Assert.Equal(new[] { "\"(00:00:07,\\\"(-80.25,25.5)\\\")\"", "\"(00:00:09,\\\"(151.2,-33.5)\\\")\"", "\"(00:00:11,\\\"(-70.250000,-12.500000)\\\")\"" }, points);
             }
@@ -85,7 +85,8 @@ namespace AllaniaBodyCamSync.Tests
             HideVolumeEngine.Volumes = new[]
             {
                 new VolumeInfo { DriveLabel = "123456", DriveLetter = "E", DriveType = "2" },
-                new VolumeInfo { DriveLabel = "DATA", DriveLetter = "D", DriveType = "3" }
+                new VolumeInfo { DriveLabel = "DATA", DriveLetter = "D", DriveType = "3" },
+                new VolumeInfo { DriveLabel = "654321", DriveLetter = "", DriveType = "2" }
             }.ToList();
             var output = string.Join("\r\n", new[]
             {
@@ -95,12 +96,15 @@ namespace AllaniaBodyCamSync.Tests
                 "  Volume 0     C                NTFS   Partition    237 GB  Healthy    Boot",
                 "  Volume 1     D   DATA         NTFS   Partition    100 GB  Healthy",
                 "  Volume 12    E   123456       FAT32  Removable     29 GB  Healthy",
+                "  Volume 13        654321       FAT32  Removable     29 GB  Healthy    Hidden",
+                "  Volume 2                      FAT32  Partition    100 MB  Healthy    System",
                 ""
             });
 
             HideVolumeEngine.ParseData(output);
 
             Assert.Equal("12", HideVolumeEngine.findVolumeNo("123456"));
+            Assert.Equal("13", HideVolumeEngine.findVolumeNo("654321"));
             Assert.Equal("", HideVolumeEngine.findVolumeNo("DATA"));
             Assert.Equal("", HideVolumeEngine.findVolumeNo("H000001"));
         }
@@ -125,6 +129,17 @@ namespace AllaniaBodyCamSync.Tests
             Assert.Equal(0, list.Count);
             Assert.Equal(0, list.RemoveAll(v => true));
             Assert.Equal(new[] { NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Reset, NotifyCollectionChangedAction.Reset }, changes.ToArray());
+        }
+
+        [Fact]
+        public void A_media_file_is_written_whole_and_a_failed_write_reaches_the_caller()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".JPG");
+            HideVolumeEngine.WriteMediaFile(file, new byte[] { 1, 2, 3, 4 });
+            HideVolumeEngine.WriteMediaFile(file, new byte[] { 5, 6 });
+            Assert.Equal(new byte[] { 5, 6 }, File.ReadAllBytes(file));
+            File.Delete(file);
+            Assert.ThrowsAny<IOException>(() => HideVolumeEngine.WriteMediaFile(Path.Combine(file, "missing", "x.JPG"), new byte[] { 1 }));
         }
 
         [Fact]

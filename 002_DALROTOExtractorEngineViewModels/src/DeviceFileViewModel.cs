@@ -87,7 +87,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                 if (value != _deviceIdUuid)
                 {
                     _deviceIdUuid = value;
-                    NotifyPropertyChanged("DeviceIdUuId");
+                    NotifyPropertyChanged("DeviceIdUuid");
                 }
             }
         }
@@ -156,7 +156,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                 if (value != _devicetransitprogress)
                 {
                     _devicetransitprogress = value;
-                    NotifyPropertyChanged("DeviceTransitProgression");
+                    NotifyPropertyChanged("DeviceTotalTransitProgression");
                 }
             }
         }

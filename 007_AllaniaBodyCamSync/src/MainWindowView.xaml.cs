@@ -317,12 +317,12 @@ namespace Allania.BodyCam.Sync
 
         private void DeviceDismountedEventHandler(object sender, DeviceMountedEventArgs e)
         {
-            // There is no return after the re-post, so an off-thread call also carries on into the
-            // list removal on the calling thread, and the posted copy runs it again on the UI
-            // thread.
+            // An off-thread call re-posts itself to the UI thread and returns, so the lists are
+            // only changed there.
             if (this.Dispatcher.CheckAccess() == false)
             {
                 this.Dispatcher.BeginInvoke((() => DeviceDismountedEventHandler(sender, e)));
+                return;
             }
 
             try
@@ -371,6 +371,7 @@ namespace Allania.BodyCam.Sync
             if (this.Dispatcher.CheckAccess() == false)
             {
                 this.Dispatcher.BeginInvoke((() => DeviceInsertedEventHandler(sender, e)));
+                return;
             }
 
             ExecuteDeviceInsertedTaskHandler(sender, e);
@@ -381,11 +382,16 @@ namespace Allania.BodyCam.Sync
             if (this.Dispatcher.CheckAccess() == false)
             {
                 this.Dispatcher.BeginInvoke((() => ExecuteDeviceInsertedTaskHandler(sender, e)));
+                return;
             }
 
-            // _device is replaced only when exactly one device is listed; with zero or several it
-            // keeps the earlier value, which may be a device that has since been removed.
-            if (_deviceManager.Devices.Length == 1)
+            // The inserted camera is the event's sender; without one, _device is replaced only
+            // when exactly one device is listed.
+            if (sender is VisionDevice insertedDevice)
+            {
+                _device = insertedDevice;
+            }
+            else if (_deviceManager.Devices.Length == 1)
             {
                 _device = _deviceManager.Devices[0];
             }
@@ -482,6 +488,7 @@ namespace Allania.BodyCam.Sync
             if (this.Dispatcher.CheckAccess() == false)
             {
                 await this.Dispatcher.BeginInvoke((() => DeviceInsertedEventHandlerAsync(sender, e)));
+                return;
             }
 
             ExecuteDeviceInsertedTaskHandlerAsync(sender, e);
@@ -492,9 +499,14 @@ namespace Allania.BodyCam.Sync
             if (this.Dispatcher.CheckAccess() == false)
             {
                 await this.Dispatcher.BeginInvoke((() => ExecuteDeviceInsertedTaskHandlerAsync(sender, e)));
+                return;
             }
 
-            if (_deviceManager.Devices.Length == 1)
+            if (sender is VisionDevice insertedDevice)
+            {
+                _device = insertedDevice;
+            }
+            else if (_deviceManager.Devices.Length == 1)
             {
                 _device = _deviceManager.Devices[0];
             }
@@ -722,10 +734,15 @@ namespace Allania.BodyCam.Sync
 
                                                 var deviceDeactivate = t.Result;
 
-                                                if (!DevicesInactive.Any(d => d.DeviceId.Equals(deviceDeactivate.DeviceId)))
+                                                // The continuation runs on a pool thread; the list
+                                                // is changed on the UI thread, as the timer does.
+                                                Dispatcher.Invoke(() =>
                                                 {
-                                                    DevicesInactive.Add(deviceDeactivate);
-                                                }
+                                                    if (!DevicesInactive.Any(d => d.DeviceId.Equals(deviceDeactivate.DeviceId)))
+                                                    {
+                                                        DevicesInactive.Add(deviceDeactivate);
+                                                    }
+                                                });
                                                 // Each source file must exist in local storage under
                                                 // the same file name; each one missing adds one to
                                                 // UnknownErrorCount.
@@ -878,26 +895,25 @@ namespace Allania.BodyCam.Sync
                                                         try
                                                         {
                                                             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"Delete files on  camera");
-                                                            // The task is started but not awaited, so the status
-                                                            // checked just below is most likely not yet
-                                                            // RanToCompletion, and "not completed" may be logged
-                                                            // while deletion is still running.
+                                                            // The deletion is waited for, so its status is known
+                                                            // below and a failure reaches the catch.
                                                             var task1 = Task.Run(() => Array.ForEach(
                                                                                     Directory.GetFiles(
                                                                                         deviceDeactivate.DeviceFileStatisticsModel.DeviceFilesDirectory.FullName),
                                                                                     File.Delete));
+                                                            task1.Wait();
 
                                                             if (task1.Status == TaskStatus.RanToCompletion)
                                                             {
 
 
                                                                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Device:  completed." + task.Result.DeviceId);
-                                                                Trace.WriteLine("Device: {0} completed.", task.Result.DeviceId);
+                                                                Trace.WriteLine(string.Format("Device: {0} completed.", task.Result.DeviceId));
                                                             }
                                                             else
                                                             {
                                                                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Device:  not completed" + task.Result.DeviceId);
-                                                                Trace.WriteLine("Device: {0} not completed.", task.Result.DeviceId);
+                                                                Trace.WriteLine(string.Format("Device: {0} not completed.", task.Result.DeviceId));
                                                             }
                                                             if (deviceDeactivate.DeviceFileStatisticsModel.GPSRawData != null)
                                                             {
@@ -907,18 +923,19 @@ namespace Allania.BodyCam.Sync
                                                                                        Directory.GetFiles(
                                                                                            deviceDeactivate.DeviceFileStatisticsModel.DeviceGPSFilesDirectory.FullName),
                                                                                        File.Delete));
+                                                                task2.Wait();
 
                                                                 if (task2.Status == TaskStatus.RanToCompletion)
                                                                 {
 
 
                                                                     Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Device:  completed." + task.Result.DeviceId);
-                                                                    Trace.WriteLine("Device: {0} completed.", task.Result.DeviceId);
+                                                                    Trace.WriteLine(string.Format("Device: {0} completed.", task.Result.DeviceId));
                                                                 }
                                                                 else
                                                                 {
                                                                     Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Device:  not completed" + task.Result.DeviceId);
-                                                                    Trace.WriteLine("Device: {0} not completed.", task.Result.DeviceId);
+                                                                    Trace.WriteLine(string.Format("Device: {0} not completed.", task.Result.DeviceId));
                                                                 }
                                                             }
                                                         }
@@ -1200,7 +1217,7 @@ namespace Allania.BodyCam.Sync
                         {
                             if (deviceSelected.DeviceFilesTransitStatus == 100)
                             {
-                                Process p = new Process();
+                                using Process p = new Process();
 
                                 ProcessStartInfo startInfo = new ProcessStartInfo();
                                 startInfo.FileName = @"C:\Windows\notepad.exe";

@@ -260,7 +260,11 @@ namespace AdbServerStandIn
             }
             var message = JObject.Parse(text.Substring(start, end - start + 1));
             var reply = Encoding.ASCII.GetBytes(Answer(message));
-            client.GetStream().Write(reply, 0, reply.Length);
+            // A camera's reply can come in several TCP segments; this one sends it in two.
+            client.NoDelay = true;
+            client.GetStream().Write(reply, 0, reply.Length / 2);
+            Thread.Sleep(20);
+            client.GetStream().Write(reply, reply.Length / 2, reply.Length - reply.Length / 2);
         }
 
         private string Answer(JObject message)

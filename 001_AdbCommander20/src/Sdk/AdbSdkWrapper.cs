@@ -121,15 +121,14 @@ namespace Adb.Commander20.Sdk
                         
                         if (Broadcast(device))
                         {
-                            // Forward returns -1 on failure, and the commands below are still sent
-                            // to that value.
+                            // Forward returns -1 on failure; the init command then fails and
+                            // InitDevice returns false.
                             int localPort = Forward(device);
-                            StartDeviceTcpCommunicate(localPort);
-                            SetMsdcTcpCommunicate(localPort);
+                            bool initialized = StartDeviceTcpCommunicate(localPort) && SetMsdcTcpCommunicate(localPort);
                             // Returns the counter that Forward raised, so the next call forwards
                             // the same local port again.
                             this._deviceForwardPort--;
-                            return true;
+                            return initialized;
                         }
                     }
                 }
@@ -169,9 +168,9 @@ namespace Adb.Commander20.Sdk
                         if (Broadcast(device))
                         {
                             int localPort = Forward(device);
-                            StartDeviceTcpCommunicate(localPort);
+                            bool initialized = StartDeviceTcpCommunicate(localPort);
                             this._deviceForwardPort--;
-                            return true;
+                            return initialized;
                         }
                     }
                 }
@@ -294,14 +293,13 @@ namespace Adb.Commander20.Sdk
         }
         
         /// <summary>
-        /// Sends the MountUsb command and logs under the MountDevice name. It does not send a time
-        /// value.
+        /// Sends the host's current time to _currentPort.
         /// </summary>
         public void SyncTime()
         {
-            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"MountDevice -->{_currentPort}");
+            Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"SyncTime -->{_currentPort}");
             IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
-            _adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.MountUsb.Value);
+            _adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetCurrentTime.Value);
         }
         public void RestartAdbService()
         {
@@ -718,6 +716,7 @@ namespace Adb.Commander20.Sdk
                                 this._adbTcpSocket.ExecuteCommand(destionationEndPoint, cmdSetCurrentTime.Value);
                                 this._deviceForwardPort--;
                                 return true;                            }
+                            this._deviceForwardPort--;
                         }
                     }
                 }
@@ -852,7 +851,7 @@ namespace Adb.Commander20.Sdk
 
 
         }
-        private void StartDeviceTcpCommunicate(int port)
+        private bool StartDeviceTcpCommunicate(int port)
         {
             try
             {
@@ -861,10 +860,12 @@ namespace Adb.Commander20.Sdk
 
                 var data = _adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.InitDevice.Value);
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"StartDeviceTcpCommunicate -->" + data);
+                return true;
             }
             catch (Exception ex)
             {
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Error, $"StartDeviceTcpCommunicate -->> " + ex.Message + ex.StackTrace + ex.InnerException);
+                return false;
             }
 
         }
@@ -872,7 +873,7 @@ namespace Adb.Commander20.Sdk
         /// <summary>
         /// Called by InitDevice right after the init command, on the same port.
         /// </summary>
-        private void SetMsdcTcpCommunicate(int port)
+        private bool SetMsdcTcpCommunicate(int port)
         {
             try
             {
@@ -881,10 +882,12 @@ namespace Adb.Commander20.Sdk
 
                 var data = _adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetMsdc.Value);
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"StartDeviceTcpCommunicate -->" + data);
+                return true;
             }
             catch (Exception ex)
             {
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Error, $"SetMsdcTcpCommunicate -->> " + ex.Message + ex.StackTrace + ex.InnerException);
+                return false;
             }
 
         }
@@ -1013,9 +1016,9 @@ namespace Adb.Commander20.Sdk
             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"SetDeviceTimeZone -->{device}");
            if (SetAutoTimeZone(device, true))
            {
-                // The "001" territory picks the default IANA zone for the Windows zone name. It
-                // uses the standard name even during daylight time.
-                string ianatimezone = TZConvert.WindowsToIana(TimeZone.CurrentTimeZone.StandardName, "001");
+                // The "001" territory picks the default IANA zone for the Windows zone ID; a host
+                // whose zone ID already is an IANA name keeps it.
+                string ianatimezone = TZConvert.TryWindowsToIana(TimeZoneInfo.Local.Id, "001", out var windowsZoneIana) ? windowsZoneIana : TimeZoneInfo.Local.Id;
 
                 var response = ExecuteShellCommand(device, new Commander20Command(Commander20Command.SetTimeZone.Value, ianatimezone));
                 return string.IsNullOrEmpty(response);

@@ -31,15 +31,21 @@ namespace Adb.Commander20.Sdk
                 clientSocket.Send(Encoding.ASCII.GetBytes(command));
 
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "ExecuteCommand --> sent command...");
-                // The reply is read once into a buffer sized to the socket's receive buffer;
-                // anything beyond that is not read.
+                // The reply is read into a buffer sized to the socket's receive buffer, segment by
+                // segment, until it ends with the "--end" marker or the device closes the
+                // connection; anything beyond the buffer is not read.
                 byte[] dataReceived = new byte[clientSocket.ReceiveBufferSize];
-                // Must be set before Receive so a silent device cannot block the call for more
+                // Must be set before Receive so a silent device cannot block a Receive for more
                 // than one second.
                 clientSocket.ReceiveTimeout = 1000;
                 try
                 {
-                    clientSocket.Receive(dataReceived);
+                    int received = 0, count;
+                    while (received < dataReceived.Length && !Encoding.ASCII.GetString(dataReceived, 0, received).TrimEnd('\n', '\r').EndsWith("--end")
+                        && (count = clientSocket.Receive(dataReceived, received, dataReceived.Length - received, SocketFlags.None)) > 0)
+                    {
+                        received += count;
+                    }
                     Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "ExecuteCommand --> receive response...");
                 }
                 catch (SocketException se)
@@ -47,8 +53,8 @@ namespace Adb.Commander20.Sdk
                     Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Error, "ExecuteCommand --> " + se.Message+se.StackTrace+se.Source+se.SocketErrorCode+se.TargetSite);
                 }
               
-                // On timeout or socket error the buffer stays all zeros, so the result trims down
-                // to an empty string.
+                // On timeout or socket error the buffer keeps what arrived before it, and an
+                // untouched buffer trims down to an empty string.
                 var response = ResultFormatted(dataReceived);
 
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "ExecuteCommand --> formatted response...");

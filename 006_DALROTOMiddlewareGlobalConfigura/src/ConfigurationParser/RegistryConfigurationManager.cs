@@ -35,7 +35,7 @@ namespace DALROTO.Middleware.GlobalConfigurationManager.ConfigurationParser
             try
             {
                 value = Read(key);
-                return true;
+                return value != null;
             }
             catch
             {

@@ -71,7 +71,8 @@ namespace Allania.BodyCam.Sync.ViewModels
                 try
                 {
                     Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Get device meta-data");
-                    if (Directory.Exists(device.Name + "DCIM\\100MEDIA"))
+                    // A Fenix label ("F" and digits) has no branch here and is left out.
+                    if (Directory.Exists(device.Name + "DCIM\\100MEDIA") && !device.VolumeLabel.StartsWith("F"))
                     {
                         // Single() throws InvalidOperationException when no folder or more than
                         // one folder anywhere on the drive is named 100MEDIA. That exception is
@@ -126,11 +127,10 @@ namespace Allania.BodyCam.Sync.ViewModels
                         }
                         else if (device.VolumeLabel.StartsWith("H"))
                         {
-                            deviceFile.DeviceId = device.VolumeLabel.Substring(2);
-                            // Int32.Parse throws FormatException, which is not caught here and so
-                            // ends the whole scan, when the label from index 3 onward is not all
-                            // digits.
-                            deviceFile.DeviceHashId = Int32.Parse(device.VolumeLabel.Substring(3));
+                            deviceFile.DeviceId = device.VolumeLabel.Substring(0);
+                            // The label without its leading "H" must parse. For example, "H123456"
+                            // gives 123456.
+                            deviceFile.DeviceHashId = Int32.Parse(device.VolumeLabel.Substring(1));
 
                             // Halo GPS data is read from the same 100MEDIA folder that holds the
                             // media files. The MP4 and JPG files are excluded and the rest are
@@ -340,8 +340,9 @@ namespace Allania.BodyCam.Sync.ViewModels
                     // The volume path has "?" replaced with ".", turning a path such as
                     // \\?\Volume{...}\ into \\.\Volume{...}\ before it is handed to
                     // Directory.Exists. The replacement is done on every use of the GUID, so all
-                    // of them need to stay the same.
-                    if (Directory.Exists(device.GUID.Replace("?", ".") + "DCIM\\100MEDIA"))
+                    // of them need to stay the same. A Fenix label is left to the Fenix check
+                    // below, even when its DCIM holds a 100MEDIA folder.
+                    if (Directory.Exists(device.GUID.Replace("?", ".") + "DCIM\\100MEDIA") && !device.DriveLabel.StartsWith("F"))
                     {
                         // Badge info is matched by volume label. When there is no match, the
                         // firmware id, badge id and mounted flag are set to empty strings, not
@@ -854,9 +855,9 @@ namespace Allania.BodyCam.Sync.ViewModels
         /// </summary>
         internal static bool IsThirdEyeDrive(DriveInfo drive)
         {
-            // IsReady is not checked here. Reading VolumeLabel on a removable drive with no media
-            // throws IOException, which GetThirdEyeDeviceDrives catches, ending the loop.
-            if (drive.DriveType == DriveType.Removable)
+            // IsReady is checked first: reading VolumeLabel on a removable drive with no media,
+            // such as an empty card reader, throws IOException.
+            if (drive.DriveType == DriveType.Removable && drive.IsReady)
             {
                 if (drive.VolumeLabel.StartsWith("IDG"))
                 {
@@ -873,9 +874,9 @@ namespace Allania.BodyCam.Sync.ViewModels
         /// </summary>
         internal static bool IsHaloDrive(DriveInfo drive)
         {
-            if (drive.DriveType == DriveType.Removable)
+            if (drive.DriveType == DriveType.Removable && drive.IsReady)
             {
-                // Upper-case "H" followed by six digits, with no readiness check.
+                // Upper-case "H" followed by six digits.
                 if (IsHaloDeviceId(drive.VolumeLabel))
                 {
                     return true;

@@ -22,11 +22,11 @@ namespace Allania.BodyCam.Sync.Engines.FileSystem
         {
             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Get storage path");
             var remoteStorageConfigSettings = configurationManager.GetConfiguration<ExtractorConfiguration>();
-            var impersonate = new WrappedImpersonationContext("",
+            using var impersonate = new WrappedImpersonationContext("",
                 remoteStorageConfigSettings.FileSystemSetting.Username,
                 remoteStorageConfigSettings.FileSystemSetting.Password);
             // The folder checks and creation below run under the configured file-system account,
-            // so that account needs create rights on the share.
+            // so that account needs create rights on the share; the thread leaves it on return.
             impersonate.Enter();
             // The configured Path is appended directly after the IP address, so it needs its own
             // leading backslash, e.g. "\recordings".
@@ -193,7 +193,7 @@ namespace Allania.BodyCam.Sync.Engines.FileSystem
         public static bool IsFileExist(IDeviceFileViewModel device, String targetPath)
         {
             var appSettings = ConfigurationManager.AppSettings;
-            var impersonate = new WrappedImpersonationContext("",
+            using var impersonate = new WrappedImpersonationContext("",
                 SecurityEngine.FromBase64Decrypted(appSettings["FileServerUser"]),
                 SecurityEngine.FromBase64Decrypted(appSettings["FileServerPassword"]));
 
@@ -216,7 +216,7 @@ namespace Allania.BodyCam.Sync.Engines.FileSystem
         public static bool DeleteFile(IDeviceFileViewModel device, String targetPath)
         {
             var remoteStorageConfigSettings = configurationManager.GetConfiguration<ExtractorConfiguration>();
-            var impersonate = new WrappedImpersonationContext("",
+            using var impersonate = new WrappedImpersonationContext("",
                 remoteStorageConfigSettings.FileSystemSetting.Username,
                 remoteStorageConfigSettings.FileSystemSetting.Password);
             impersonate.Enter();

@@ -55,13 +55,13 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                 return result.ToArray();
             }
 
-            var lines = Regex.Split(deviceData, "\r\n |\r |\n");
+            var lines = Regex.Split(deviceData, "\r\n|\r|\n");
             foreach (var line in lines)
             {
                 var match = _rx.Match(line);
-                if (match.Success)
+                // A line whose date does not parse is skipped.
+                if (match.Success && DateTime.TryParse(match.Groups[1].Value.Replace(' ', 'T'), out var current))
                 {
-                    var current = DateTime.Parse(match.Groups[1].Value.Replace(' ', 'T'));
                     if (!(current < startTime || current > endTime))
                     {
                         string long1 = "";
@@ -105,7 +105,7 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                         TimeSpan span = current - startTime;
                         if (span.Ticks % 2 != 0)
                         {
-                            span.Subtract(new TimeSpan(0, 0, 1));
+                            span = span.Subtract(new TimeSpan(0, 0, 1));
                         }
 
                         var gps = $"\"({span.Hours:00}:{span.Minutes:00}:{span.Seconds:00},\\\"({long1:0.000000},{lat1:0.000000})\\\")\"";
@@ -147,7 +147,11 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                         Trace.WriteLine(lineItems[3]);
 
 
-                        var current = DateTime.Parse(lineItems[3].Replace(' ', 'T'));
+                        // A line with an empty coordinate or a date that does not parse is skipped.
+                        if (lineItems[1] == "" || lineItems[2] == "" || !DateTime.TryParse(lineItems[3].Replace(' ', 'T'), out var current))
+                        {
+                            continue;
+                        }
                         if (!(current < startTime || current > endTime))
                         {
                             string lat = "";
@@ -172,7 +176,7 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                             TimeSpan span = current - startTime;
                             if (span.Ticks % 2 != 0)
                             {
-                                span.Subtract(new TimeSpan(0, 0, 1));
+                                span = span.Subtract(new TimeSpan(0, 0, 1));
                             }
 
                             var gps = $"\"({span.Hours:00}:{span.Minutes:00}:{span.Seconds:00},\\\"({lat:0.000000},{long1:0.000000})\\\")\"";
@@ -218,7 +222,11 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                         if (previousTime == match.Groups[1].Value)
                             continue;
 
-                        var current = DateTime.Parse(match.Groups[1].Value);
+                        // A line whose date does not parse is skipped.
+                        if (!DateTime.TryParse(match.Groups[1].Value, out var current))
+                        {
+                            continue;
+                        }
                         if (!(current < startTime || current > endTime))
                         {
                             string long1 = "";
@@ -262,7 +270,7 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                             TimeSpan span = current - startTime;
                             if (span.Ticks % 2 != 0)
                             {
-                                span.Subtract(new TimeSpan(0, 0, 1));
+                                span = span.Subtract(new TimeSpan(0, 0, 1));
                             }
 
                             var gps = string.Format("\"({0:00}:{1:00}:{2:00},\\\"({3:0.000000},{4:0.000000})\\\")\"", span.Hours,

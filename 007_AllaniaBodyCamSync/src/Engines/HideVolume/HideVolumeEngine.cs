@@ -168,15 +168,15 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
                         // Every letter from D to Z with no entry in Volumes is a candidate. The
                         // first free letter is kept in FreeDriveLetter, and each other free letter
                         // is taken by a subst onto C:\_blank.
+                        FreeDriveLetter = null;
                         string[] driveLetterList = { "D", "E", "F", "G", "H", "I", "J", "K", "L", "M", "N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z" };
                         for (int j = 0; j < driveLetterList.Length; j++)
                         {
                             string letter = driveLetterList[j];
                             if (Volumes.Where(x => x.DriveLetter == letter).Select(x => new VolumeInfo { VolumeNo = x.VolumeNo, DriveLetter = x.DriveLetter, DriveLabel = x.DriveLabel, DriveType = x.DriveType }).Count() == 0)
                             {
-                                // FreeDriveLetter is only assigned while it is null. It is never
-                                // reset here, so a second run keeps the earlier letter and substs
-                                // every free letter, including a new first one.
+                                // FreeDriveLetter is reset above, so each run keeps the first
+                                // letter that is free now.
                                 if (FreeDriveLetter == null)
                                 {
                                     FreeDriveLetter = letter;
@@ -294,15 +294,15 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
         {
             try
             {
-                Process process = new Process();
+                using Process process = new Process();
                 process.StartInfo.FileName = "C:\\Windows\\System32\\diskpart.exe";
                 // ".txt" is appended here, so the name passed in must match the name given to the
-                // Prepare*Script call.
+                // Prepare*Script call. diskpart runs under the program's own account, which needs
+                // administrator rights.
                 process.StartInfo.Arguments = "/s \"" + Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Allania\\Allania Device File Export Tool\\Scripts\\" + scriptFileName + ".txt\"";
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.Verb = "runas";
-                process.StartInfo.UserName = "Administrator";
                 process.StartInfo.RedirectStandardOutput = true;
                 process.Start();
                 // ReadToEnd blocks until diskpart closes its output, so this call waits for the
@@ -318,13 +318,12 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
         {
             try
             {
-                Process process = new Process();
+                using Process process = new Process();
                 process.StartInfo.FileName = "C:\\Windows\\System32\\diskpart.exe";
                 process.StartInfo.Arguments = "/s \"" + Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Allania\\Allania Device File Export Tool\\Scripts\\" + scriptFileName + ".txt\"";
                 process.StartInfo.UseShellExecute = false;
                 process.StartInfo.CreateNoWindow = true;
                 process.StartInfo.Verb = "runas";
-                process.StartInfo.UserName = "Administrator";
                 // Nothing is read or awaited here, so the caller continues while diskpart may
                 // still be running.
                 process.Start();
@@ -355,7 +354,7 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
         }
         public static string runMountVolume()
         {
-            Process process = new Process();
+            using Process process = new Process();
             process.StartInfo.FileName = "C:\\Windows\\System32\\mountvol.exe";
             process.StartInfo.Arguments = "";
             process.StartInfo.UseShellExecute = false;
@@ -374,20 +373,18 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
                 int i = 0;
                 foreach(var newline in tokens)
                 {
-                    if (i >= 8 && newline != "")
+                    if (i >= 8 && newline.Length >= 48)
                     {
                         // Diskpart "list volume" output is parsed by fixed character columns after
                         // skipping the first 8 lines of header text. A line shorter than 48
-                        // characters throws, and the catch below then ends parsing for all
-                        // remaining lines.
+                        // characters holds no volume row and is skipped.
                         var volumeNumber = newline.Substring(9, 2).Trim();
                         var volumeLabel = newline.Substring(19, 13).Trim();
                         var volumeLetter = newline.Substring(15, 1).Trim();
                         var volumeFilesystem = newline.Substring(39, 9).Trim();
                         // A volume matches on either label or letter, so every matching entry gets
-                        // this number. A row with a blank letter column trims to "", which also
-                        // matches every volume that has no drive letter.
-                        foreach(var volume in Volumes.Where(x=>x.DriveLabel == volumeLabel || x.DriveLetter == volumeLetter).Select(x=>new {x}))
+                        // this number. A blank label or letter column matches nothing.
+                        foreach(var volume in Volumes.Where(x=>(volumeLabel != "" && x.DriveLabel == volumeLabel) || (volumeLetter != "" && x.DriveLetter == volumeLetter)).Select(x=>new {x}))
                         {
                             volume.x.VolumeNo = volumeNumber;                            
                         }                        
@@ -486,7 +483,7 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
             }
             return null;
         }
-        public static async void WriteMediaFile(string PathFileName, byte[] memoryStream)
+        public static void WriteMediaFile(string PathFileName, byte[] memoryStream)
         {
             // FileMode.Create replaces any existing file at PathFileName.
             using (FileStream fs = new FileStream(PathFileName, FileMode.Create, FileAccess.Write))
@@ -498,12 +495,13 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
                 memoryStream = null;
             }
         }
-        public static async void WriteMediaFile(string VolumeGUID, string FileName, byte[] memoryStream, string fullname)
+        public static void WriteMediaFile(string VolumeGUID, string FileName, byte[] memoryStream, string fullname)
         {
             var lpSecurityAttributes = new IntPtr();
             // The last four characters of fullname are replaced, so "\\X\CLIP0001.MP4" becomes
-            // "\\X\CLIP0001.JPG". fullname must be at least 4 characters long.
-            using (SafeFileHandle mSafeFileHandle = new SafeFileHandle(FileInteropFunctions.CreateFile(fullname.Substring(0, fullname.Length-4) + ".JPG", (uint)FileInteropFunctions.FILE_ACCESS.FILE_ALL_ACCESS, 0, lpSecurityAttributes, (uint)FileInteropFunctions.FILE_CREATION.OPEN_ALWAYS, 0, 0), true))
+            // "\\X\CLIP0001.JPG". fullname must be at least 4 characters long. An existing file
+            // is overwritten from empty.
+            using (SafeFileHandle mSafeFileHandle = new SafeFileHandle(FileInteropFunctions.CreateFile(fullname.Substring(0, fullname.Length-4) + ".JPG", (uint)FileInteropFunctions.FILE_ACCESS.FILE_ALL_ACCESS, 0, lpSecurityAttributes, (uint)FileInteropFunctions.FILE_CREATION.CREATE_ALWAYS, 0, 0), true))
             using (FileStream fs = new FileStream(mSafeFileHandle, FileAccess.ReadWrite))
             {
                 fs.Flush();
@@ -633,8 +631,8 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey
             ("Software\\Microsoft\\Windows\\CurrentVersion\\Policies\\Explorer", true))
             {
-                // This throws if the key or the NoDrives value is absent.
-                key.DeleteValue("NoDrives");
+                // Nothing is done if the key or the NoDrives value is absent.
+                key?.DeleteValue("NoDrives", false);
             }
         }
 

@@ -89,7 +89,7 @@ namespace Allania.BodyCam.Sync.Engines.LockUSBDrive
                 {
                     // The key is created when missing and then reopened writable, because the
                     // value can only be set through a writable handle.
-                    Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\StorageDevicePolicies", RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\StorageDevicePolicies", RegistryKeyPermissionCheck.ReadWriteSubTree).Close();
                     StorageDevicePolicies_Key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Control\StorageDevicePolicies", true);
                     StorageDevicePolicies_Key.SetValue("WriteProtect", 0x1, RegistryValueKind.DWord);
                 }
@@ -105,6 +105,8 @@ namespace Allania.BodyCam.Sync.Engines.LockUSBDrive
             {
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Warning, ex.Message + ex.StackTrace + ex.InnerException + ex.Source);
                 HideVolumeEngine.WriteLogs("logs", ex.Message + ex.StackTrace);
+                // Passed on, so a lock does not cycle the device when write protection failed.
+                throw;
             }
         }
         /// <summary>
@@ -177,7 +179,7 @@ namespace Allania.BodyCam.Sync.Engines.LockUSBDrive
                 devcon.Arguments = @"disable hwids " + HwidPattern(Hid);
                 devcon.UseShellExecute = false;
                 devcon.CreateNoWindow = true;
-                Process.Start(devcon);
+                Process.Start(devcon).Dispose();
                 // Process.Start does not wait for devcon to exit. The fixed sleeps are the only
                 // thing keeping disable, rescan and enable from overlapping, so shortening them
                 // can let the steps race.
@@ -187,21 +189,21 @@ namespace Allania.BodyCam.Sync.Engines.LockUSBDrive
                 devcon.Arguments = @"rescan";
                 devcon.UseShellExecute = false;
                 devcon.CreateNoWindow = true;
-                Process.Start(devcon);
+                Process.Start(devcon).Dispose();
                 System.Threading.Thread.Sleep(1000);
 
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Enable Usb Hid " + Hid);
                 devcon.Arguments = @"enable hwids " + HwidPattern(Hid);
                 devcon.UseShellExecute = false;
                 devcon.CreateNoWindow = true;
-                Process.Start(devcon);
+                Process.Start(devcon).Dispose();
                 System.Threading.Thread.Sleep(2000);
 
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Rescan");
                 devcon.Arguments = @"rescan";
                 devcon.UseShellExecute = false;
                 devcon.CreateNoWindow = true;
-                Process.Start(devcon);
+                Process.Start(devcon).Dispose();
                 System.Threading.Thread.Sleep(1000);
 
             }
@@ -245,7 +247,7 @@ namespace Allania.BodyCam.Sync.Engines.LockUSBDrive
                 devcon.Arguments = @"restart hwids " + HwidPattern(Hid);
                 devcon.UseShellExecute = false;
                 devcon.CreateNoWindow = true;
-                Process.Start(devcon);
+                Process.Start(devcon).Dispose();
                 System.Threading.Thread.Sleep(1000);
 
             }
@@ -277,28 +279,28 @@ namespace Allania.BodyCam.Sync.Engines.LockUSBDrive
                 devcon.Arguments = @"disable hwids " + HwidPattern(Hid);
                 devcon.UseShellExecute = false;
                 devcon.CreateNoWindow = true;
-                Process.Start(devcon);
+                Process.Start(devcon).Dispose();
                 System.Threading.Thread.Sleep(2000);
 
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Rescan");
                 devcon.Arguments = @"rescan";
                 devcon.UseShellExecute = false;
                 devcon.CreateNoWindow = true;
-                Process.Start(devcon);
+                Process.Start(devcon).Dispose();
                 System.Threading.Thread.Sleep(1000);
 
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Enable Usb Hid " + Hid);
                 devcon.Arguments = @"enable " + HwidPattern(Hid);
                 devcon.UseShellExecute = false;
                 devcon.CreateNoWindow = true;
-                Process.Start(devcon);
+                Process.Start(devcon).Dispose();
                 System.Threading.Thread.Sleep(2000);
 
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Rescan");
                 devcon.Arguments = @"rescan";
                 devcon.UseShellExecute = false;
                 devcon.CreateNoWindow = true;
-                Process.Start(devcon);
+                Process.Start(devcon).Dispose();
                 System.Threading.Thread.Sleep(1000);
 
             }
@@ -347,7 +349,7 @@ namespace Allania.BodyCam.Sync.Engines.LockUSBDrive
                 devcon.Arguments = @"enable hwids " + HwidPattern(Hid);
                 devcon.UseShellExecute = false;
                 devcon.CreateNoWindow = true;
-                Process.Start(devcon);
+                Process.Start(devcon).Dispose();
                 System.Threading.Thread.Sleep(1000);
             }
             catch (Exception ex)
@@ -383,14 +385,14 @@ namespace Allania.BodyCam.Sync.Engines.LockUSBDrive
                 devcon.Arguments = @"disable hwids " + HwidPattern(Hid);
                 devcon.UseShellExecute = false;
                 devcon.CreateNoWindow = true;
-                Process.Start(devcon);
+                Process.Start(devcon).Dispose();
                 System.Threading.Thread.Sleep(1000);
 
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Enable USB hid" + Hid);
                 devcon.Arguments = @"enable hwids " + HwidPattern(Hid);
                 devcon.UseShellExecute = false;
                 devcon.CreateNoWindow = true;
-                Process.Start(devcon);
+                Process.Start(devcon).Dispose();
                 System.Threading.Thread.Sleep(2000);
             }
             catch (Exception ex)

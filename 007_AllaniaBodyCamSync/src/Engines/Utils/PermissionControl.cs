@@ -69,8 +69,10 @@ namespace Allania.BodyCam.Sync.Engines.Utils
             }
             try
             {
-                File.Create(Path.Combine(destDir, @"temp.txt")).Close();
-                File.Delete(Path.Combine(destDir, @"temp.txt"));
+                // A name of its own, so no file already in the folder is touched.
+                string probe = Path.Combine(destDir, Path.GetRandomFileName());
+                File.Create(probe).Close();
+                File.Delete(probe);
             }
             catch (UnauthorizedAccessException e)
             {
