@@ -114,9 +114,9 @@ namespace Halo
         /// <summary>
         /// The IC is the officer's id, which the camera keeps under its user id.
         /// </summary>
-        public bool SetDeviceIc(string deviceId)
+        public bool SetDeviceIc(string deviceIc)
         {
-            return _interop.SetDeviceInformation(CurrentDeviceId, HaloSetCommand.SetUserid, deviceId);
+            return _interop.SetDeviceInformation(CurrentDeviceId, HaloSetCommand.SetUserid, deviceIc);
         }
 
         public bool SyncDateTime(DateTime datetimeToSync)
@@ -216,14 +216,14 @@ namespace Halo
             return _interop.SetDeviceInformation(CurrentDeviceId, HaloSetCommand.SetPreFileAudio, flag);
         }
 
-        public bool SetWifiPassword(string deviceId)
+        public bool SetWifiPassword(string password)
         {
-            return _interop.SetDeviceInformation(CurrentDeviceId, HaloSetCommand.SetWifiPassword, deviceId);
+            return _interop.SetDeviceInformation(CurrentDeviceId, HaloSetCommand.SetWifiPassword, password);
         }
 
-        public bool SetPassword(string deviceId)
+        public bool SetPassword(string password)
         {
-            return _interop.SetDeviceInformation(CurrentDeviceId, HaloSetCommand.SetPassword, deviceId);
+            return _interop.SetDeviceInformation(CurrentDeviceId, HaloSetCommand.SetPassword, password);
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Halo
 {
     /// <summary>
-    /// Exposes the functionility of Halo SDK.
+    /// Exposes the functionality of Halo SDK.
     /// </summary>
     public interface IHaloSdk
     {
@@ -25,7 +25,7 @@ namespace Halo
         event Events.DeviceDetectionHandle OnDeviceMounted;
 
         /// <summary>
-        /// Retrives detailed device information.
+        /// Retrieves detailed device information.
         /// </summary>
         /// <returns>Detailed device information.</returns>
         HaloDeviceInformation GetDeviceInformation();
@@ -45,7 +45,7 @@ namespace Halo
         bool ConnectToFirstAvailableDevice();
 
         /// <summary>
-        /// Logins to the connected device using the provided password.
+        /// Logs in to the connected device using the provided password.
         /// </summary>
         /// <param name="password">The device password.</param>
         /// <returns>If the login was successful or not.</returns>
@@ -67,9 +67,9 @@ namespace Halo
         /// <summary>
         /// Sets the device IC.
         /// </summary>
-        /// <param name="deviceId">The new device IC.</param>
+        /// <param name="deviceIc">The new device IC.</param>
         /// <returns>If the setting of device IC succeeded or not.</returns>
-        bool SetDeviceIc(string deviceId);
+        bool SetDeviceIc(string deviceIc);
 
         /// <summary>
         /// Synchronizes the date time settings for the device.
@@ -158,7 +158,7 @@ namespace Halo
         /// <summary>
         /// Sets the record after startup flag.
         /// </summary>
-        /// <param name="flag">If set to <c>true</c> turns on record immediatellty after startup, otherise <c>false</c>.</param>
+        /// <param name="flag">If set to <c>true</c> turns on record immediately after startup, otherwise <c>false</c>.</param>
         /// <returns>If the setting of record after startup succeeded or not.</returns>
         bool SetRecordAfterStartup(bool flag);
 
@@ -200,16 +200,16 @@ namespace Halo
         /// <summary>
         /// Sets the wifi password.
         /// </summary>
-        /// <param name="deviceId">The new device password.</param>
+        /// <param name="password">The new device password.</param>
         /// <returns>If the setting of new device password succeeded or not.</returns>
-        bool SetWifiPassword(string deviceId);
+        bool SetWifiPassword(string password);
 
         /// <summary>
         /// Sets the device password.
         /// </summary>
-        /// <param name="deviceId">The new device password.</param>
+        /// <param name="password">The new device password.</param>
         /// <returns>If the setting of new device password succeeded or not.</returns>
-        bool SetPassword(string deviceId);
+        bool SetPassword(string password);
 
         /// <summary>
         /// Gets the files in the connected device.

@@ -21,7 +21,7 @@ namespace Halo.Wrapper
         bool ConnectToDevice(int deviceId);
 
         /// <summary>
-        /// Logins to the device with the provided id.
+        /// Logs in to the device with the provided id.
         /// </summary>
         /// <param name="deviceId">The device identifier.</param>
         /// <param name="password">The connected device password.</param>
@@ -82,7 +82,7 @@ namespace Halo.Wrapper
         /// </summary>
         /// <param name="deviceId">The device identifier.</param>
         /// <param name="command">The desired set device information type.</param>
-        /// <param name="flag">The new desired device informationas a flag.</param>
+        /// <param name="flag">The new desired device information as a flag.</param>
         /// <returns>The result of the setting device information.</returns>
         bool SetDeviceInformation(int deviceId, HaloSetCommand command, bool flag);
 
