@@ -21,8 +21,8 @@ namespace DALROTO.Middleware.GlobalConfigurationManager.Securities
 
         public string DecryptText(string input, string password)
         {
-            var toDecryptOutput = Encoding.UTF8.GetString(Convert.FromBase64String("QUVTX0lWX1BMQUNFSE9MRA=="));
-            return Decrypt(input, toDecryptOutput, password);
+            var aesIV = Encoding.UTF8.GetString(Convert.FromBase64String("QUVTX0lWX1BMQUNFSE9MRA=="));
+            return Decrypt(input, aesIV, password);
         }
 
         public bool IsValidContents(string encryptString)
@@ -32,8 +32,6 @@ namespace DALROTO.Middleware.GlobalConfigurationManager.Securities
 
         private static string Decrypt(byte[] toDecrypt, string aesIV, string aesKey)
         {
-            var toDecryptArray = toDecrypt;
-
             using (var aesCryptoServiceProvider = new AesCryptoServiceProvider())
             {
                 aesCryptoServiceProvider.KeySize = 128;
@@ -45,7 +43,7 @@ namespace DALROTO.Middleware.GlobalConfigurationManager.Securities
 
                 using (var iCryptoTransform = aesCryptoServiceProvider.CreateDecryptor(aesCryptoServiceProvider.Key, aesCryptoServiceProvider.IV))
                 {
-                    var resultArrayByte = iCryptoTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
+                    var resultArrayByte = iCryptoTransform.TransformFinalBlock(toDecrypt, 0, toDecrypt.Length);
                     return Encoding.UTF8.GetString(resultArrayByte);
                 }
             }
@@ -73,7 +71,7 @@ namespace DALROTO.Middleware.GlobalConfigurationManager.Securities
 
                 // パスワード及び暗号化した文字列を取得
                 var contentsBytes = new byte[encryptBytes.Length - stringChecksum.Length];
-                Array.Copy(encryptBytes, 32, contentsBytes, 0, contentsBytes.Length);
+                Array.Copy(encryptBytes, stringChecksum.Length, contentsBytes, 0, contentsBytes.Length);
 
                 // 有効なハッシュ値か判定
                 if (IsValidContents(contentsBytes, stringChecksum))
@@ -112,7 +110,7 @@ namespace DALROTO.Middleware.GlobalConfigurationManager.Securities
 
                 // パスワード及び暗号化した文字列を取得
                 var contentsBytes = new byte[encryptBytes.Length - stringChecksum.Length];
-                Array.Copy(encryptBytes, 32, contentsBytes, 0, contentsBytes.Length);
+                Array.Copy(encryptBytes, stringChecksum.Length, contentsBytes, 0, contentsBytes.Length);
 
                 // 有効なハッシュ値か判定
                 return IsValidContents(contentsBytes, stringChecksum);
