@@ -19,9 +19,7 @@ namespace DALROTO.Middleware.GlobalConfigurationManager.ConfigurationParser
                         throw new KeyNotFoundException();
                     }
 
-                    var value = registry.GetValue(key) as string;
-
-                    return value;
+                    return registry.GetValue(key) as string;
                 }
             }
             catch (Exception ex)
