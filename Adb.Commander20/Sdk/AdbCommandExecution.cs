@@ -1,6 +1,4 @@
-using Adb.Commander20.Base;
 using Adb.Commander20.Commands;
-using Newtonsoft.Json;
 using SharpAdbClient;
 using SharpAdbClient.DeviceCommands;
 using System;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Resources;
 using Adb.Commander20.Base;
 using Adb.Commander20.Commands;
 using Newtonsoft.Json;

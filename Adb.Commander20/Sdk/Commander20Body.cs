@@ -1,5 +1,3 @@
-using System;
-
 namespace Adb.Commander20.Sdk
 {
     /// <summary>

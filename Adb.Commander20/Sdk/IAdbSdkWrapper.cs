@@ -1,4 +1,3 @@
-using Adb.Commander20.Commands;
 using System;
 using System.Collections.Generic;
 using SharpAdbClient;
