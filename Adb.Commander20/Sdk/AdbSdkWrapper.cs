@@ -35,7 +35,7 @@ namespace Adb.Commander20.Sdk
         /// Port on the device side. It is passed to Broadcast and used as the remote end of every
         /// adb forward.
         /// </summary>
-        private readonly int ADB_DEFUALT_PORT = 9000;
+        private readonly int ADB_DEFAULT_PORT = 9000;
         /// <summary>
         /// Base for local forward ports. Forward adds one before forwarding, and callers take one
         /// off after a successful command. Example: 8000 becomes 8001 for the forward, then goes
@@ -191,11 +191,11 @@ namespace Adb.Commander20.Sdk
         public bool MountDevice()
         {
             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"MountDevice -->{_currentPort}");
-            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
+            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
 
             // The reply is ignored, and the method always returns true once the send returns
             // without an exception.
-            _adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.MountUsb.Value);
+            _adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.MountUsb.Value);
             return true;
          
         }
@@ -203,16 +203,16 @@ namespace Adb.Commander20.Sdk
         public bool FormatDevice()
         {
             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"FormatDevice -->{_currentPort}");
-            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
-            _adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.FormatStorage.Value);
+            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
+            _adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.FormatStorage.Value);
             return true;
         }
         
         public bool FactoryReset()
         {
             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"FactoryReset -->{_currentPort}");
-            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
-            _adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.FactoryReset.Value);
+            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
+            _adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.FactoryReset.Value);
             return true;
          
         }
@@ -244,7 +244,7 @@ namespace Adb.Commander20.Sdk
                             // Stored so that later port-only commands such as MountDevice reach
                             // this device.
                             _currentPort=localPort;
-                            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
+                            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
 
                             // Placeholders are filled with string.Replace rather than
                             // string.Format, so any other braces in the template stay as they are.
@@ -256,7 +256,7 @@ namespace Adb.Commander20.Sdk
                             commandForSetAll = commandForSetAll.Replace("{4}",cmd20Information.IsFlight);
                             commandForSetAll = commandForSetAll.Replace("{5}", cmd20Information.IsImage);
 
-                            this._adbTcpSocket.ExecuteCommand(destionationEndPoint, commandForSetAll);
+                            this._adbTcpSocket.ExecuteCommand(destinationEndPoint, commandForSetAll);
                             // Skipped if an exception is thrown after Forward. The counter then
                             // stays one higher, and the next forward uses the following port.
                             this._deviceForwardPort--;
@@ -276,8 +276,8 @@ namespace Adb.Commander20.Sdk
         public bool Login()
         {
             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"Login -->{_currentPort}");
-            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
-            _adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.Login.Value);
+            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
+            _adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.Login.Value);
             return true;
          
         }
@@ -285,8 +285,8 @@ namespace Adb.Commander20.Sdk
         public void GetDevice()
         {
             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"GetDevice -->{_currentPort}");
-            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
-            _adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.GetDevice.Value);
+            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
+            _adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.GetDevice.Value);
          
         }
         
@@ -296,8 +296,8 @@ namespace Adb.Commander20.Sdk
         public void SyncTime()
         {
             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"SyncTime -->{_currentPort}");
-            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
-            _adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetCurrentTime.Value);
+            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
+            _adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.SetCurrentTime.Value);
         }
         public void RestartAdbService()
         {
@@ -360,8 +360,8 @@ namespace Adb.Commander20.Sdk
                         {
                             int localPort = Forward(device);
                             _currentPort = localPort;
-                            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
-                            string data=  this._adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.GetDeviceInfo.Value);
+                            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
+                            string data=  this._adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.GetDeviceInfo.Value);
 
                             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"GetDeviceInformation -->" + data);
                             // Decremented before parsing, so a malformed reply does not leave the
@@ -407,8 +407,8 @@ namespace Adb.Commander20.Sdk
                         {
                             int localPort = Forward(device);
                             _currentPort = localPort;
-                            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
-                            this._adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetDeviceId.Value.Replace("{0}", cmd20Information.DeviceId));
+                            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
+                            this._adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.SetDeviceId.Value.Replace("{0}", cmd20Information.DeviceId));
                             this._deviceForwardPort--;
                             return true;
                         }
@@ -446,8 +446,8 @@ namespace Adb.Commander20.Sdk
                         {
                             int localPort = Forward(device);
                             _currentPort = localPort;
-                            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
-                            this._adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetBadgeId.Value.Replace("{0}", cmd20Information.UserId));
+                            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
+                            this._adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.SetBadgeId.Value.Replace("{0}", cmd20Information.UserId));
                             this._deviceForwardPort--;
                             return true;
                         }
@@ -482,8 +482,8 @@ namespace Adb.Commander20.Sdk
                         {
                             int localPort = Forward(device);
                             _currentPort = localPort;
-                            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
-                            this._adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetResolutionInfo.Value.Replace("{0}", cmd20Information.Current_Resolution));
+                            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
+                            this._adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.SetResolutionInfo.Value.Replace("{0}", cmd20Information.Current_Resolution));
                             this._deviceForwardPort--;
                             return true;
                         }
@@ -518,8 +518,8 @@ namespace Adb.Commander20.Sdk
                         {
                             int localPort = Forward(device);
                             _currentPort = localPort;
-                            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
-                            this._adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetIrLEDInfo.Value.Replace("{0}", cmd20Information.IrLED));
+                            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
+                            this._adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.SetIrLEDInfo.Value.Replace("{0}", cmd20Information.IrLED));
                             this._deviceForwardPort--;
                             return true;
                         }
@@ -554,8 +554,8 @@ namespace Adb.Commander20.Sdk
                         {
                             int localPort = Forward(device);
                             _currentPort = localPort;
-                            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
-                            this._adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetGPSInfo.Value.Replace("{0}", cmd20Information.GpsSwitch));
+                            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
+                            this._adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.SetGPSInfo.Value.Replace("{0}", cmd20Information.GpsSwitch));
                             this._deviceForwardPort--;
                             return true;
                         }
@@ -590,8 +590,8 @@ namespace Adb.Commander20.Sdk
                         {
                             int localPort = Forward(device);
                             _currentPort = localPort;
-                            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
-                            this._adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetWIFIInfo.Value.Replace("{0}", cmd20Information.SwitchWifi));
+                            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
+                            this._adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.SetWIFIInfo.Value.Replace("{0}", cmd20Information.SwitchWifi));
                             this._deviceForwardPort--;
                             return true;
                         }
@@ -626,8 +626,8 @@ namespace Adb.Commander20.Sdk
                         {
                             int localPort = Forward(device);
                             _currentPort = localPort;
-                            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
-                            this._adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetFlightModeInfo.Value.Replace("{0}", cmd20Information.IsFlight));
+                            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
+                            this._adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.SetFlightModeInfo.Value.Replace("{0}", cmd20Information.IsFlight));
                             this._deviceForwardPort--;
                             return true;
                         }
@@ -662,8 +662,8 @@ namespace Adb.Commander20.Sdk
                         {
                             int localPort = Forward(device);
                             _currentPort = localPort;
-                            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
-                            this._adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetWaterMarkInfo.Value.Replace("{0}", cmd20Information.IsImage));
+                            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, this._currentPort);
+                            this._adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.SetWaterMarkInfo.Value.Replace("{0}", cmd20Information.IsImage));
                             this._deviceForwardPort--;
                             return true;
                         }
@@ -704,14 +704,14 @@ namespace Adb.Commander20.Sdk
                             int localPort = Forward(device);
                             // Uses the freshly forwarded port directly and leaves _currentPort
                             // unchanged.
-                            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, localPort);
+                            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, localPort);
                             if (SetDeviceTimeZone(device))
                             {
-                                long milliSecs = DateTimeHelper.ToUnixEpoch(DateTime.Now);
+                                long epochSeconds = DateTimeHelper.ToUnixEpoch(DateTime.Now);
                                 // The value sent is the ToUnixEpoch result multiplied by 1000.
                                 // Example: 5 becomes 5000.
-                                Commander20Command cmdSetCurrentTime = new Commander20Command(Commander20Command.SyncDeviceLocaleTime.Value, milliSecs * 1000);
-                                this._adbTcpSocket.ExecuteCommand(destionationEndPoint, cmdSetCurrentTime.Value);
+                                Commander20Command cmdSetCurrentTime = new Commander20Command(Commander20Command.SyncDeviceLocaleTime.Value, epochSeconds * 1000);
+                                this._adbTcpSocket.ExecuteCommand(destinationEndPoint, cmdSetCurrentTime.Value);
                                 this._deviceForwardPort--;
                                 return true;                            }
                             this._deviceForwardPort--;
@@ -729,8 +729,8 @@ namespace Adb.Commander20.Sdk
         public bool SyncDeviceLocaleTimeWithAdb()
         {
             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"SyncDeviceLocaleTimeWithAdb -->{_currentPort}");
-            IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
-            this._adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetCurrentTime.Value);
+            IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, _currentPort);
+            this._adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.SetCurrentTime.Value);
             return true;
         }
         #endregion
@@ -811,7 +811,7 @@ namespace Adb.Commander20.Sdk
             try
             {
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"Broadcast");
-                var status = ExecuteShellCommand(device, new Commander20Command(Commander20Command.Broadcast.Value, ADB_DEFUALT_PORT));
+                var status = ExecuteShellCommand(device, new Commander20Command(Commander20Command.Broadcast.Value, ADB_DEFAULT_PORT));
 
                 if (!string.IsNullOrEmpty(status))
                 {
@@ -837,7 +837,7 @@ namespace Adb.Commander20.Sdk
                 this._deviceForwardPort++;
 
                 // A status of 0 means the forward was created. Any other status returns -1.
-                int status = _adbClient.CreateForward(device, _deviceForwardPort, ADB_DEFUALT_PORT);
+                int status = _adbClient.CreateForward(device, _deviceForwardPort, ADB_DEFAULT_PORT);
                 if (status == 0) { Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"Forward -->{_deviceForwardPort}");  return this._deviceForwardPort; }
                 return -1;
             }
@@ -854,9 +854,9 @@ namespace Adb.Commander20.Sdk
             try
             {
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"StartDeviceTcpCommunicate -->{port}");
-                IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, port);
+                IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, port);
 
-                var data = _adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.InitDevice.Value);
+                var data = _adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.InitDevice.Value);
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"StartDeviceTcpCommunicate -->" + data);
                 return true;
             }
@@ -876,9 +876,9 @@ namespace Adb.Commander20.Sdk
             try
             {
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"SetMsdcTcpCommunicate -->{port}");
-                IPEndPoint destionationEndPoint = new IPEndPoint(IPAddress.Loopback, port);
+                IPEndPoint destinationEndPoint = new IPEndPoint(IPAddress.Loopback, port);
 
-                var data = _adbTcpSocket.ExecuteCommand(destionationEndPoint, Commander20Command.SetMsdc.Value);
+                var data = _adbTcpSocket.ExecuteCommand(destinationEndPoint, Commander20Command.SetMsdc.Value);
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"StartDeviceTcpCommunicate -->" + data);
                 return true;
             }
@@ -1057,8 +1057,6 @@ namespace Adb.Commander20.Sdk
                         {
                             var fileInfo = new FileInfo(directoryfile);
 
-                            var metadata = new Dictionary<string, string>();
-                            metadata.Add(fileInfo.Name, fileInfo.FullName);
                             files.Add(new Tuple<string, string>(fileInfo.Name, fileInfo.FullName));
                         }
                     }
@@ -1087,7 +1085,7 @@ namespace Adb.Commander20.Sdk
                 var value = ExecuteShellCommand(device, Commander20Command.GetDataRoamingStatus);
                 // The shell reply ends with a newline, so it is trimmed before comparing with "1".
                 // A null reply throws and is reported as false.
-                if (TrimNewLine(value.ToString()) == "1"){ return true; }
+                if (TrimNewLine(value) == "1"){ return true; }
                 return false;
             }
             catch (Exception ex)
@@ -1103,7 +1101,7 @@ namespace Adb.Commander20.Sdk
             try
             {
                 var value = ExecuteShellCommand(device, Commander20Command.GetCellularDataStatus);
-                if (TrimNewLine(value.ToString()) == "1") { return true; }
+                if (TrimNewLine(value) == "1") { return true; }
                 return false;
             }
             catch (Exception ex)
@@ -1118,7 +1116,7 @@ namespace Adb.Commander20.Sdk
             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, $"TrimNewLine -->" + value);
             // TrimEnd takes the characters \r and \n in any order and count, not the exact newline
             // sequence.
-            return  value.ToString().TrimEnd(Environment.NewLine.ToCharArray());
+            return value.TrimEnd(Environment.NewLine.ToCharArray());
         }
 
 
