@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Windows;
-using Allania.BodyCam.Sync.ViewModels;
 
 namespace Allania.BodyCam.Sync.ViewModels
 {
@@ -131,17 +129,17 @@ namespace Allania.BodyCam.Sync.ViewModels
             }
         }
 
-        private double _devicetotalprogess;
+        private double _devicetotalprogress;
         public double DeviceTotalProgression
         {
-            get { return _devicetotalprogess; }
+            get { return _devicetotalprogress; }
             set
             {
                 // Exact double comparison: every distinct progress value, however small the step,
                 // raises a notification.
-                if (value != _devicetotalprogess)
+                if (value != _devicetotalprogress)
                 {
-                    _devicetotalprogess = value;
+                    _devicetotalprogress = value;
                     NotifyPropertyChanged("DeviceTotalProgression");
                 }
             }
@@ -189,16 +187,16 @@ namespace Allania.BodyCam.Sync.ViewModels
         }
 
 
-     private   string _moutedbeforeapplication;
+     private   string _mountedbeforeapplication;
 
         public string MountedBeforeApplication
         {
-            get { return _moutedbeforeapplication; }
+            get { return _mountedbeforeapplication; }
             set
             {
-                if (value != _moutedbeforeapplication)
+                if (value != _mountedbeforeapplication)
                 {
-                    _moutedbeforeapplication = value;
+                    _mountedbeforeapplication = value;
                     NotifyPropertyChanged("MountedBeforeApplication");
                 }
             }
