@@ -1,4 +1,3 @@
-using System;
 using System.Reflection;
 using System.Windows;
 using FirstFloor.ModernUI.Windows.Controls;

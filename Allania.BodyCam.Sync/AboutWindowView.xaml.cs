@@ -1,11 +1,9 @@
-using FirstFloor.ModernUI.Windows.Controls;
 using FirstFloor.ModernUI.Presentation;
 using Allania.BodyCam.Sync.Engines;
 using Allania.BodyCam.Sync.Engines.LicenseControl;
 using Allania.BodyCam.Sync.Engines.Log4Net;
 using Allania.BodyCam.Sync.ViewModels;
 using System;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,6 +1,5 @@
 using FirstFloor.ModernUI.Windows.Controls;
 using System;
-using System.Windows;
 using System.Windows.Controls;
 
 namespace Allania.BodyCam.Sync

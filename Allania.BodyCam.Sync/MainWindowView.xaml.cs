@@ -19,14 +19,12 @@ using Allania.BodyCam.Sync.Control;
 using Allania.BodyCam.Sync.Models;
 using Allania.BodyCam.Sync.Engines.HideVolume;
 using System.Windows.Input;
-using Microsoft.Win32;
 
 using DALROTO.Middleware.GlobalConfigurationManager;
 using DALROTO.Middleware.GlobalConfigurationManager.Configuration;
 using DALROTO.Middleware.GlobalConfigurationManager.Configuration.Property;
 
 using Allania.BodyCam.Sync.Engines.Log4Net;
-using System.Configuration;
 using Halo;
 using Sdk.Core.DevicesDetection;
 using Falcon;

@@ -3,7 +3,6 @@ using Allania.BodyCam.Sync.Control;
 using System.Collections.Specialized;
 using System.Configuration;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 
 namespace Allania.BodyCam.Sync

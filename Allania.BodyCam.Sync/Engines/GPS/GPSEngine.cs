@@ -5,9 +5,7 @@ using System.Text;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using Allania.BodyCam.Sync.Engines.HideVolume;
-using Allania.BodyCam.Sync.Engines.Log4Net;
 using Allania.BodyCam.Sync.ViewModels;
-using Log4Net = Allania.BodyCam.Sync.Engines.Log4Net.Log4NetEngine;
 
 namespace Allania.BodyCam.Sync.Engines.GPS
 {

@@ -9,7 +9,6 @@ using Microsoft.Win32;
 using Microsoft.Win32.SafeHandles;
 using Allania.BodyCam.Sync.Control;
 using Allania.BodyCam.Sync.Models;
-using Allania.BodyCam.Sync.ViewModels;
 using Allania.BodyCam.Sync.Engines.Log4Net;
 using System.Configuration;
 

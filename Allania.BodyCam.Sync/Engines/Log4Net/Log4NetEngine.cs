@@ -1,6 +1,5 @@
 using log4net;
 using System.Reflection;
-using log4net.Repository.Hierarchy;
 
 namespace Allania.BodyCam.Sync.Engines.Log4Net
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
-using Allania.BodyCam.Sync.Engines.Log4Net;
 
 namespace Allania.BodyCam.Sync.Engines.Utils
 {

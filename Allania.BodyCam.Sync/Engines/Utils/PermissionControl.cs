@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Security.AccessControl;
-using Allania.BodyCam.Sync.Engines.Log4Net;
 
 namespace Allania.BodyCam.Sync.Engines.Utils
 {
