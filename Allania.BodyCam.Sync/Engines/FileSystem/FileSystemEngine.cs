@@ -80,20 +80,17 @@ namespace Allania.BodyCam.Sync.Engines.FileSystem
         {
             var appSettings = ConfigurationManager.AppSettings;
             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Get storage path");
-            // Immediately replaced below; the returned value never includes StorageDrive.
+            // The returned value never includes StorageDrive.
             string targetPath = appSettings["StorageDrive"];
-            string targetPathShort = "";
-            
-            targetPathShort = appSettings["StorageDrive"];
             // No separator is added, so StorageDrive must end with a backslash, e.g. "D:\" gives
             // "D:\BODYCAM_FILES".
-            targetPathShort += "BODYCAM_FILES";
-            targetPath = "BODYCAM_FILES";
+            targetPath += "BODYCAM_FILES";
+            string targetPathShort = "BODYCAM_FILES";
 
 
-            if (!Directory.Exists(targetPathShort))
+            if (!Directory.Exists(targetPath))
             {
-                Directory.CreateDirectory(targetPathShort);
+                Directory.CreateDirectory(targetPath);
             }
 
 
@@ -101,34 +98,34 @@ namespace Allania.BodyCam.Sync.Engines.FileSystem
             // a null badge does not equal "" and is appended as an empty segment.
             if (device.BadgeId != "")
             {
-                targetPathShort = targetPathShort + "\\" + device.BadgeId;
                 targetPath = targetPath + "\\" + device.BadgeId;
+                targetPathShort = targetPathShort + "\\" + device.BadgeId;
 
-                if (!Directory.Exists(targetPathShort))
+                if (!Directory.Exists(targetPath))
                 {
-                    Directory.CreateDirectory(targetPathShort);
+                    Directory.CreateDirectory(targetPath);
                 }
             }
 
-            targetPathShort = targetPathShort + "\\" + device.DeviceId;
             targetPath = targetPath + "\\" + device.DeviceId;
+            targetPathShort = targetPathShort + "\\" + device.DeviceId;
 
-            if (!Directory.Exists(targetPathShort))
+            if (!Directory.Exists(targetPath))
             {
-                Directory.CreateDirectory(targetPathShort);
+                Directory.CreateDirectory(targetPath);
             }
 
             string timestamp = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
-            targetPathShort = targetPathShort + "\\" + timestamp;
             targetPath = targetPath + "\\" + timestamp;
+            targetPathShort = targetPathShort + "\\" + timestamp;
 
-            if (!Directory.Exists(targetPathShort))
+            if (!Directory.Exists(targetPath))
             {
-                Directory.CreateDirectory(targetPathShort);
+                Directory.CreateDirectory(targetPath);
             }
 
             
-            return targetPath;
+            return targetPathShort;
         }
 
 
