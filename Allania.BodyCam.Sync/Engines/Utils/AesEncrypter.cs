@@ -25,7 +25,7 @@ namespace Allania.BodyCam.Sync.Engines.Utils
         public static byte[] EncryptToBytesUsingCBC(string toEncrypt, string AesIV ,string AesKey)
         {
             Log4Net.WriteLog4Net(Log4Net.LogType.Info, "prepare --> EncryptToBytesUsingCBC");
-            byte[] key = Encoding.UTF8.GetBytes(toEncrypt);
+            byte[] toEncryptBytes = Encoding.UTF8.GetBytes(toEncrypt);
             using (AesCryptoServiceProvider aes = new AesCryptoServiceProvider())
             {
                 aes.BlockSize = 128;
@@ -38,7 +38,7 @@ namespace Allania.BodyCam.Sync.Engines.Utils
                 using (ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, aes.IV))
                 {
                     Log4Net.WriteLog4Net(Log4Net.LogType.Info, "pass --> EncryptToBytesUsingCBC");
-                    return encryptor.TransformFinalBlock(key, 0, key.Length);
+                    return encryptor.TransformFinalBlock(toEncryptBytes, 0, toEncryptBytes.Length);
                 }
             }
         }
@@ -76,7 +76,6 @@ namespace Allania.BodyCam.Sync.Engines.Utils
             try
             {
                 Log4Net.WriteLog4Net(Log4Net.LogType.Info, "prepare --> DecryptToBytesUsingCBC");
-                byte[] key = toDecrypt;
                 using (AesCryptoServiceProvider aes = new AesCryptoServiceProvider())
                 {
                     aes.BlockSize = 128;
@@ -88,7 +87,7 @@ namespace Allania.BodyCam.Sync.Engines.Utils
 
                     using (ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV))
                     {
-                        byte[] r = decryptor.TransformFinalBlock(key, 0, key.Length);
+                        byte[] r = decryptor.TransformFinalBlock(toDecrypt, 0, toDecrypt.Length);
                         Log4Net.WriteLog4Net(Log4Net.LogType.Info, "pass --> DecryptToBytesUsingCBC");
                         return Encoding.UTF8.GetString(r);
                     }
@@ -100,11 +99,11 @@ namespace Allania.BodyCam.Sync.Engines.Utils
                 throw new Exception(e.Message + e.StackTrace);
             }
         }
-        public static string DecryptUsingCBC(string toDecrypt, string AesIV, string AesKe)
+        public static string DecryptUsingCBC(string toDecrypt, string AesIV, string AesKey)
         {
             try
             {
-                return DecryptToBytesUsingCBC(Convert.FromBase64String(toDecrypt), AesIV, AesKe);
+                return DecryptToBytesUsingCBC(Convert.FromBase64String(toDecrypt), AesIV, AesKey);
             }
             catch (Exception e)
             {

@@ -14,8 +14,7 @@ namespace Allania.BodyCam.Sync.Engines.Utils
             {
                 Log4Net.WriteLog4Net(Log4Net.LogType.Info, "prepare --> SetAcl");
                 Log4Net.WriteLog4Net(Log4Net.LogType.Info, "destinationDirectory " + destinationDirectory);
-                FileSystemRights Rights = 0;
-                Rights = FileSystemRights.FullControl;
+                FileSystemRights Rights = FileSystemRights.FullControl;
 
                 #region Grant non-inheritable security context
 
@@ -26,15 +25,13 @@ namespace Allania.BodyCam.Sync.Engines.Utils
                      AccessControlType.Allow);
                 DirectoryInfo DirInfo = new DirectoryInfo(destinationDirectory);
                 DirectorySecurity Security = DirInfo.GetAccessControl(AccessControlSections.Access);
-                bool Result = false;
-                Security.ModifyAccessRule(AccessControlModification.Set, AccessRule, out Result);
+                Security.ModifyAccessRule(AccessControlModification.Set, AccessRule, out bool Result);
                 if (!Result) return false;
                 #endregion
 
                 #region Grant inheritable security context
 
-                InheritanceFlags InheritanceFlags = InheritanceFlags.ObjectInherit;
-                InheritanceFlags = InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit;
+                InheritanceFlags InheritanceFlags = InheritanceFlags.ContainerInherit | System.Security.AccessControl.InheritanceFlags.ObjectInherit;
 
 
                 AccessRule = new FileSystemAccessRule("Users",
@@ -42,7 +39,6 @@ namespace Allania.BodyCam.Sync.Engines.Utils
                      InheritanceFlags,
                      PropagationFlags.InheritOnly,
                      AccessControlType.Allow);
-                Result = false;
                 Security.ModifyAccessRule(AccessControlModification.Add, AccessRule, out Result);
                 if (!Result) return false;
 
