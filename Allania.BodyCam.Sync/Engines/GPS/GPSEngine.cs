@@ -62,42 +62,42 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                 {
                     if (!(current < startTime || current > endTime))
                     {
-                        string long1 = "";
-                        string lat1 = "";
+                        string longitude = "";
+                        string latitude = "";
 
                         if (match.Groups[2].Value == "N")
                         {
-                            lat1 = match.Groups[3].Value.ToString();
+                            latitude = match.Groups[3].Value;
                             if (match.Groups[4].Value == "W")
                             {
-                                long1 = "-" + match.Groups[5].Value.ToString();
+                                longitude = "-" + match.Groups[5].Value;
                             }
                             else
                             {
-                                long1 = match.Groups[5].Value.ToString();
+                                longitude = match.Groups[5].Value;
                             }
                         }
                         else if (match.Groups[2].Value == "S")
                         {
-                            lat1 = "-" + match.Groups[3].Value.ToString();
+                            latitude = "-" + match.Groups[3].Value;
                             if (match.Groups[4].Value == "W")
                             {
-                                long1 = "-" + match.Groups[5].Value.ToString();
+                                longitude = "-" + match.Groups[5].Value;
                             }
                             else
                             {
-                                long1 = match.Groups[5].Value.ToString();
+                                longitude = match.Groups[5].Value;
                             }
                         }
                         else if (match.Groups[2].Value == "W")
                         {
-                            long1 = "-" + match.Groups[3].Value.ToString();
-                            lat1 = (match.Groups[4].Value == "S" ? "-" : "") + match.Groups[5].Value.ToString();
+                            longitude = "-" + match.Groups[3].Value;
+                            latitude = (match.Groups[4].Value == "S" ? "-" : "") + match.Groups[5].Value;
                         }
                         else if (match.Groups[2].Value == "E")
                         {
-                            long1 = match.Groups[3].Value.ToString();
-                            lat1 = (match.Groups[4].Value == "S" ? "-" : "") + match.Groups[5].Value.ToString();
+                            longitude = match.Groups[3].Value;
+                            latitude = (match.Groups[4].Value == "S" ? "-" : "") + match.Groups[5].Value;
                         }
 
                         TimeSpan span = current - startTime;
@@ -106,7 +106,7 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                             span = span.Subtract(new TimeSpan(0, 0, 1));
                         }
 
-                        var gps = $"\"({span.Hours:00}:{span.Minutes:00}:{span.Seconds:00},\\\"({long1:0.000000},{lat1:0.000000})\\\")\"";
+                        var gps = $"\"({span.Hours:00}:{span.Minutes:00}:{span.Seconds:00},\\\"({longitude:0.000000},{latitude:0.000000})\\\")\"";
                         result.Add(gps);
                     }
                 }
@@ -152,24 +152,24 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                         }
                         if (!(current < startTime || current > endTime))
                         {
-                            string lat = "";
-                            string long1 = "";
+                            string latitude = "";
+                            string longitude = "";
                             if (lineItems[1].Substring(0, 1) == "+")
                             {
-                                long1 = lineItems[1].Replace("+", "");
+                                longitude = lineItems[1].Replace("+", "");
                             }
                             else
                             {
-                                long1 = lineItems[1];
+                                longitude = lineItems[1];
                             }
 
                             if (lineItems[2].Substring(0, 1) == "+")
                             {
-                                lat = lineItems[2].Replace("+", "");
+                                latitude = lineItems[2].Replace("+", "");
                             }
                             else
                             {
-                                lat = lineItems[2];
+                                latitude = lineItems[2];
                             }
                             TimeSpan span = current - startTime;
                             if (span.Ticks % 2 != 0)
@@ -177,7 +177,7 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                                 span = span.Subtract(new TimeSpan(0, 0, 1));
                             }
 
-                            var gps = $"\"({span.Hours:00}:{span.Minutes:00}:{span.Seconds:00},\\\"({lat:0.000000},{long1:0.000000})\\\")\"";
+                            var gps = $"\"({span.Hours:00}:{span.Minutes:00}:{span.Seconds:00},\\\"({latitude:0.000000},{longitude:0.000000})\\\")\"";
                             result.Add(gps);
                         }
                     }
@@ -227,42 +227,42 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                         }
                         if (!(current < startTime || current > endTime))
                         {
-                            string long1 = "";
-                            string lat1 = "";
+                            string longitude = "";
+                            string latitude = "";
 
                             if (match.Groups[3].Value == "N")
                             {
-                                lat1 = match.Groups[2].Value.ToString();
+                                latitude = match.Groups[2].Value;
                                 if (match.Groups[5].Value == "W")
                                 {
-                                    long1 = "-" + match.Groups[4].Value.ToString();
+                                    longitude = "-" + match.Groups[4].Value;
                                 }
                                 else
                                 {
-                                    long1 = match.Groups[4].Value.ToString();
+                                    longitude = match.Groups[4].Value;
                                 }
                             }
                             else if (match.Groups[3].Value == "S")
                             {
-                                lat1 = "-" + match.Groups[2].Value.ToString();
+                                latitude = "-" + match.Groups[2].Value;
                                 if (match.Groups[5].Value == "W")
                                 {
-                                    long1 = "-" + match.Groups[4].Value.ToString();
+                                    longitude = "-" + match.Groups[4].Value;
                                 }
                                 else
                                 {
-                                    long1 = match.Groups[4].Value.ToString();
+                                    longitude = match.Groups[4].Value;
                                 }
                             }
                             else if (match.Groups[3].Value == "W")
                             {
-                                long1 = "-" + match.Groups[2].Value.ToString();
-                                lat1 = (match.Groups[5].Value == "S" ? "-" : "") + match.Groups[4].Value.ToString();
+                                longitude = "-" + match.Groups[2].Value;
+                                latitude = (match.Groups[5].Value == "S" ? "-" : "") + match.Groups[4].Value;
                             }
                             else if (match.Groups[3].Value == "E")
                             {
-                                long1 = match.Groups[2].Value.ToString();
-                                lat1 = (match.Groups[5].Value == "S" ? "-" : "") + match.Groups[4].Value.ToString();
+                                longitude = match.Groups[2].Value;
+                                latitude = (match.Groups[5].Value == "S" ? "-" : "") + match.Groups[4].Value;
                             }
 
                             TimeSpan span = current - startTime;
@@ -274,8 +274,8 @@ namespace Allania.BodyCam.Sync.Engines.GPS
                             var gps = string.Format("\"({0:00}:{1:00}:{2:00},\\\"({3:0.000000},{4:0.000000})\\\")\"", span.Hours,
                                                                                                                                   span.Minutes,
                                                                                                                                       span.Seconds,
-                                                                                                                                          long1,
-                                                                                                                                          lat1);
+                                                                                                                                          longitude,
+                                                                                                                                          latitude);
                             previousTime = match.Groups[1].Value;
                             result.Add(gps);
 
