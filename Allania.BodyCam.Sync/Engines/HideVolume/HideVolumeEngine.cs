@@ -172,7 +172,7 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
                         for (int j = 0; j < driveLetterList.Length; j++)
                         {
                             string letter = driveLetterList[j];
-                            if (Volumes.Where(x => x.DriveLetter == letter).Select(x => new VolumeInfo { VolumeNo = x.VolumeNo, DriveLetter = x.DriveLetter, DriveLabel = x.DriveLabel, DriveType = x.DriveType }).Count() == 0)
+                            if (Volumes.Where(x => x.DriveLetter == letter).Count() == 0)
                             {
                                 // FreeDriveLetter is reset above, so each run keeps the first
                                 // letter that is free now.
@@ -234,7 +234,7 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
                             // The script undoes the starvation substs and skips FreeDriveLetter.
                             // It matches them up only if Volumes has not changed since
                             // PrepareStarvationScript ran.
-                            if (Volumes.Where(x => x.DriveLetter == letter).Select(x => new VolumeInfo { VolumeNo = x.VolumeNo, DriveLetter = x.DriveLetter, DriveLabel = x.DriveLabel, DriveType = x.DriveType }).Count() == 0 && FreeDriveLetter != letter)
+                            if (Volumes.Where(x => x.DriveLetter == letter).Count() == 0 && FreeDriveLetter != letter)
                             {
                                 stwriter.WriteLine("@subst " + letter + ": /D >NUL");
                             }
@@ -337,7 +337,7 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
             {
                 // DriveType "2" is the Win32_Volume code for a removable disk. The result is ""
                 // when no removable volume has this label, or when ParseData never set its number.
-                var volumeWithDriveLabel = Volumes.Where(x => x.DriveLabel == driveLabel && x.DriveType == "2").Select(x => new VolumeInfo { VolumeNo = x.VolumeNo, DriveLetter = x.DriveLetter, DriveLabel = x.DriveLabel, DriveType = x.DriveType });
+                var volumeWithDriveLabel = Volumes.Where(x => x.DriveLabel == driveLabel && x.DriveType == "2");
 
                 if (volumeWithDriveLabel.Count() == 0)
                 {
@@ -383,9 +383,9 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
                         var volumeFilesystem = newline.Substring(39, 9).Trim();
                         // A volume matches on either label or letter, so every matching entry gets
                         // this number. A blank label or letter column matches nothing.
-                        foreach(var volume in Volumes.Where(x=>(volumeLabel != "" && x.DriveLabel == volumeLabel) || (volumeLetter != "" && x.DriveLetter == volumeLetter)).Select(x=>new {x}))
+                        foreach(var volume in Volumes.Where(x=>(volumeLabel != "" && x.DriveLabel == volumeLabel) || (volumeLetter != "" && x.DriveLetter == volumeLetter)))
                         {
-                            volume.x.VolumeNo = volumeNumber;                            
+                            volume.VolumeNo = volumeNumber;                            
                         }                        
                     }
                     i++;
@@ -482,19 +482,17 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
             }
             return null;
         }
-        public static void WriteMediaFile(string PathFileName, byte[] memoryStream)
+        public static void WriteMediaFile(string PathFileName, byte[] data)
         {
             // FileMode.Create replaces any existing file at PathFileName.
             using (FileStream fs = new FileStream(PathFileName, FileMode.Create, FileAccess.Write))
             {
                 fs.Flush();
-                fs.Write(memoryStream, 0, memoryStream.Length);
+                fs.Write(data, 0, data.Length);
                 fs.Close();
-
-                memoryStream = null;
             }
         }
-        public static void WriteMediaFile(string VolumeGUID, string FileName, byte[] memoryStream, string fullname)
+        public static void WriteMediaFile(string VolumeGUID, string FileName, byte[] data, string fullname)
         {
             var lpSecurityAttributes = new IntPtr();
             // The last four characters of fullname are replaced, so "\\X\CLIP0001.MP4" becomes
@@ -504,7 +502,7 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
             using (FileStream fs = new FileStream(mSafeFileHandle, FileAccess.ReadWrite))
             {
                 fs.Flush();
-                fs.Write(memoryStream, 0, memoryStream.Length);
+                fs.Write(data, 0, data.Length);
                 return;
             }
         }
@@ -571,7 +569,7 @@ namespace Allania.BodyCam.Sync.Engines.HideVolume
             // Create File Handle to reference the Drive            
             IntPtr intHandle = FileInteropFunctions.CreateFile(@"\\.\" + driveLetter + ":" // Drive Letter to be Ejected
                                                      , (uint)FileInteropFunctions.DRIVE_ACCESS.GENERIC_READ | (uint)FileInteropFunctions.DRIVE_ACCESS.GENERIC_WRITE, (uint)FileInteropFunctions.FILE_SHARE.FILE_SHARE_READ | (uint)FileInteropFunctions.FILE_SHARE.FILE_SHARE_WRITE
-                                                     , System.IntPtr.Zero, 0x3, 0, 0);
+                                                     , System.IntPtr.Zero, (uint)FileInteropFunctions.FILE_CREATION.OPEN_EXISTING, 0, 0);
             // An invalid handle returns silently, so an ejection that never happened is not
             // reported.
             if (intHandle.ToInt64() == FileInteropFunctions.INVALID_HANDLE_VALUE)
