@@ -31,7 +31,7 @@ namespace Allania.BodyCam.Sync.ViewModels
         /// <summary>
         /// Exclusive upper bound for DeviceUid, so the largest id Random.Next can return is 49999.
         /// </summary>
-        private static readonly int _randUiidHigh = 50000;
+        private static readonly int _randUuidHigh = 50000;
 
         /// <summary>
         /// The CacheLock "Reader/Writer" lock.
@@ -102,7 +102,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                         var deviceFile = new DeviceFileViewModel
                         {
                             DeviceDrive = device.Name,
-                            DeviceUid = _randUuId.Next(_randUuidLow, _randUiidHigh),
+                            DeviceUid = _randUuId.Next(_randUuidLow, _randUuidHigh),
                             DeviceFileStatisticsModel = new DeviceFileStatsModel()
                         };
 
@@ -167,7 +167,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                                 // The count of media files, with .dat and .TXT files left out, is
                                 // passed to the metadata parser. The parser only runs when
                                 // METADATAINFO holds exactly one file.
-                                int deviceCountGPSEnum = dirMedia.EnumerateFiles()
+                                int deviceCountMediaFiles = dirMedia.EnumerateFiles()
                                     .Where(fi => !fi.Name.EndsWith(".dat"))
                                     .Where(fi => !fi.Name.EndsWith(".TXT"))
                                     .Count();
@@ -177,7 +177,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                                 {
                                     deviceFile.DeviceFileStatisticsModel.DeviceMetaDataFiles =
                                         dirMediaFilesMetaDataEnum.Select(f => f.FullName).Where(f => f.EndsWith(".TXT")).ToArray();
-                                    deviceFile.DeviceFileStatisticsModel.MetaData = MetaDataEngine.ParseMetaData(deviceFile, deviceCountGPSEnum);
+                                    deviceFile.DeviceFileStatisticsModel.MetaData = MetaDataEngine.ParseMetaData(deviceFile, deviceCountMediaFiles);
                                 }
                             }
                         }
@@ -258,14 +258,14 @@ namespace Allania.BodyCam.Sync.ViewModels
 
                                 if (dir.Name == "record")
                                 {
-                                    foreach (var aMONTHdir in dir.GetDirectories())
+                                    foreach (var monthDir in dir.GetDirectories())
                                     {
                                         // Only .avi files larger than one byte are collected, from
                                         // each month subfolder and everything below it. Empty or
                                         // one-byte stubs are skipped.
-                                        foreach (var ajpeg in aMONTHdir.GetFiles("*.avi", SearchOption.AllDirectories).Where(f => f.Length > 1))
+                                        foreach (var mediaFile in monthDir.GetFiles("*.avi", SearchOption.AllDirectories).Where(f => f.Length > 1))
                                         {
-                                            deviceMediaFiles.Add(ajpeg);
+                                            deviceMediaFiles.Add(mediaFile);
                                             deviceTotalFiles++;
                                         }
 
@@ -273,7 +273,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                                         // folder, because EnumerateFiles is not recursive, while
                                         // the file list above is recursive. Thumbnail and "idx"
                                         // files are left out of the size.
-                                        deviceTotalFileSize += aMONTHdir.EnumerateFiles()
+                                        deviceTotalFileSize += monthDir.EnumerateFiles()
                                         .Where(fi => !fi.Name.EndsWith(".thumbnail"))
                                         .Where(fi => !fi.Name.StartsWith("idx"))
                                         .Sum(fs => fs.Length);
@@ -281,16 +281,16 @@ namespace Allania.BodyCam.Sync.ViewModels
                                 }
                                 else if (dir.Name == "pic")
                                 {
-                                    foreach (var aMONTHdir in dir.GetDirectories())
+                                    foreach (var monthDir in dir.GetDirectories())
                                     {
                                         // Only .jpg files larger than one byte count as photos.
-                                        foreach (var ajpeg in aMONTHdir.GetFiles("*.jpg", SearchOption.AllDirectories).Where(f => f.Length > 1))
+                                        foreach (var mediaFile in monthDir.GetFiles("*.jpg", SearchOption.AllDirectories).Where(f => f.Length > 1))
                                         {
-                                            deviceMediaFiles.Add(ajpeg);
+                                            deviceMediaFiles.Add(mediaFile);
                                             deviceTotalFiles++;
                                         }
 
-                                        deviceTotalFileSize += aMONTHdir.EnumerateFiles()
+                                        deviceTotalFileSize += monthDir.EnumerateFiles()
                                         .Where(fi => !fi.Name.EndsWith(".thumbnail"))
                                         .Where(fi => !fi.Name.StartsWith("idx"))
                                         .Sum(fs => fs.Length);
@@ -306,7 +306,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                             var deviceFile = new DeviceFileViewModel
                             {
                                 DeviceDrive = device.DriveLetter + @":\",
-                                DeviceUid = _randUuId.Next(_randUuidLow, _randUiidHigh),
+                                DeviceUid = _randUuId.Next(_randUuidLow, _randUuidHigh),
                                 DeviceFileStatisticsModel = new DeviceFileStatsModel()
                             };
 
@@ -372,7 +372,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                         var deviceFile = new DeviceFileViewModel
                         {
                             DeviceDrive = device.GUID,
-                            DeviceUid = _randUuId.Next(_randUuidLow, _randUiidHigh),
+                            DeviceUid = _randUuId.Next(_randUuidLow, _randUuidHigh),
                             DeviceFileStatisticsModel = new DeviceFileStatsModel(),
                             FirmwareDeviceId = deviceBadge == null ? "" : deviceBadge.DeviceId,
                             BadgeId = deviceBadge == null ? "" : deviceBadge.BadgeId,
@@ -398,7 +398,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                                 var dirMediaFilesGPSEnum = dirMediaGPS.GetFiles();
                                 deviceFile.DeviceFileStatisticsModel.DeviceGPSFiles =
                                     dirMediaFilesGPSEnum.Select(f => f.FullName).Where(f => !f.EndsWith(".dat")).ToArray();
-                                deviceFile.DeviceFileStatisticsModel.GPSRawData = GPSEngine.GetGPSRawData(deviceFile); ;
+                                deviceFile.DeviceFileStatisticsModel.GPSRawData = GPSEngine.GetGPSRawData(deviceFile);
                             }
                         }
                         else if (device.DriveLabel.StartsWith("H"))
@@ -445,7 +445,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                             {
                                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Meta Data Information");
 
-                                int deviceCountGPSEnum = dirMedia.EnumerateFiles()
+                                int deviceCountMediaFiles = dirMedia.EnumerateFiles()
                                     .Where(fi => !fi.Name.EndsWith(".dat"))
                                     .Where(fi => !fi.Name.EndsWith(".TXT"))
                                     .Count();
@@ -453,7 +453,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                                 {
                                     deviceFile.DeviceFileStatisticsModel.DeviceMetaDataFiles =
                                         dirMediaFilesMetaDataEnum.Select(f => f.FullName).Where(f => f.EndsWith(".TXT")).ToArray();
-                                    deviceFile.DeviceFileStatisticsModel.MetaData = MetaDataEngine.ParseMetaData(deviceFile, deviceCountGPSEnum);
+                                    deviceFile.DeviceFileStatisticsModel.MetaData = MetaDataEngine.ParseMetaData(deviceFile, deviceCountMediaFiles);
                                 }
                             }
                         }
@@ -500,13 +500,13 @@ namespace Allania.BodyCam.Sync.ViewModels
 
                                 if (dir.Name == "DCIM")
                                 {
-                                    foreach (var aVisByD in dir.GetDirectories())
+                                    foreach (var dcimDir in dir.GetDirectories())
                                     {
                                         // Fenix collects files of any type larger than one byte,
                                         // from every subfolder of DCIM.
-                                        foreach (var ajpeg in aVisByD.GetFiles("*", SearchOption.AllDirectories).Where(f => f.Length > 1))
+                                        foreach (var mediaFile in dcimDir.GetFiles("*", SearchOption.AllDirectories).Where(f => f.Length > 1))
                                         {
-                                            deviceMediaFiles.Add(ajpeg);
+                                            deviceMediaFiles.Add(mediaFile);
                                             deviceTotalFiles++;
                                         }
 
@@ -514,7 +514,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                                         // each DCIM subfolder, while the file list above is
                                         // recursive. The size can therefore be smaller than the
                                         // files listed.
-                                        deviceTotalFileSize += aVisByD.EnumerateFiles()
+                                        deviceTotalFileSize += dcimDir.EnumerateFiles()
                                         .Sum(fs => fs.Length);
                                     }
                                 }
@@ -526,7 +526,7 @@ namespace Allania.BodyCam.Sync.ViewModels
                             var deviceFile = new DeviceFileViewModel
                             {
                                 DeviceDrive = device.DriveLetter + @":\",
-                                DeviceUid = _randUuId.Next(_randUuidLow, _randUiidHigh),
+                                DeviceUid = _randUuId.Next(_randUuidLow, _randUuidHigh),
                                 DeviceFileStatisticsModel = new DeviceFileStatsModel(),
                                 FirmwareDeviceId = deviceBadge == null ? "" : deviceBadge.DeviceId,
                                 BadgeId = deviceBadge == null ? "" : deviceBadge.BadgeId,
