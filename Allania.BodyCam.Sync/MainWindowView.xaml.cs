@@ -557,17 +557,17 @@ namespace Allania.BodyCam.Sync
             _deviceManager.ScanDevices();
             if (VerifyLocalStorage())
             {
-                foreach (var _device in _deviceManager.Devices)
+                foreach (var device in _deviceManager.Devices)
                 {
                     // check if settings for device exist
-                    var deviceBadgeAvailable = deviceBadgeListInfos.Where(d => d.DeviceId == _device.SerialId).FirstOrDefault();
+                    var deviceBadgeAvailable = deviceBadgeListInfos.Where(d => d.DeviceId == device.SerialId).FirstOrDefault();
 
                     if (deviceBadgeAvailable == null)
                     {
                         deviceBadgeListInfos.Add(new DeviceBadgeInfo()
                         {
-                            DeviceId = _device.SerialId,
-                            BadgeId = _device.PoliceId
+                            DeviceId = device.SerialId,
+                            BadgeId = device.PoliceId
                         });
                     }
 
@@ -615,7 +615,7 @@ namespace Allania.BodyCam.Sync
         {
             // This starts a background refresh and does not wait for it, so the detectDevice call
             // in the same tick may still see the list as it was before.
-            Task task = Task.Run(() => HideVolumeEngine.getVolumeInfo(driveListInfos, deviceBadgeListInfos));
+            Task.Run(() => HideVolumeEngine.getVolumeInfo(driveListInfos, deviceBadgeListInfos));
         }
 
         /// <summary>
@@ -744,13 +744,13 @@ namespace Allania.BodyCam.Sync
                                                 // Each source file must exist in local storage under
                                                 // the same file name; each one missing adds one to
                                                 // UnknownErrorCount.
-                                                foreach (string filesname in deviceDeactivate.DeviceFileStatisticsModel.DeviceFiles)
+                                                foreach (string filename in deviceDeactivate.DeviceFileStatisticsModel.DeviceFiles)
                                                 {
-                                                    var filenametoextract = new FileInfo(filesname);
+                                                    var filenametoextract = new FileInfo(filename);
                                                     if (!System.IO.File.Exists(deviceDeactivate.DeviceFileStatisticsModel.LocalStorage + @"\" + filenametoextract.Name))
                                                     {
                                                         deviceDeactivate.UnknownErrorCount += 1;
-                                                        Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "File " + filesname + " does not exist");
+                                                        Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "File " + filename + " does not exist");
                                                     }
 
 
@@ -794,18 +794,18 @@ namespace Allania.BodyCam.Sync
                                                                         // kept.
                                                                         foreach (var subdir in dir.GetDirectories())
                                                                         {
-                                                                            foreach (var files in subdir.GetFiles("*.*", SearchOption.AllDirectories))
+                                                                            foreach (var file in subdir.GetFiles("*.*", SearchOption.AllDirectories))
                                                                             {
-                                                                                files.Delete();
+                                                                                file.Delete();
                                                                             }
                                                                             subdir.Delete();
                                                                         }
                                                                     }
                                                                     else if (dir.Name == "GPS_LOG")
                                                                     {
-                                                                        foreach (var files in dir.GetFiles("*.*", SearchOption.AllDirectories))
+                                                                        foreach (var file in dir.GetFiles("*.*", SearchOption.AllDirectories))
                                                                         {
-                                                                            files.Delete();
+                                                                            file.Delete();
                                                                         }
                                                                     }
 
@@ -844,21 +844,21 @@ namespace Allania.BodyCam.Sync
                                                                         {
                                                                             foreach (var timesubdir in datesubdir.GetDirectories())
                                                                             {
-                                                                                foreach (var files in timesubdir.GetFiles("*.*", SearchOption.AllDirectories))
+                                                                                foreach (var file in timesubdir.GetFiles("*.*", SearchOption.AllDirectories))
                                                                                 {
-                                                                                    files.Delete();
+                                                                                    file.Delete();
                                                                                 }
                                                                                 timesubdir.Delete();
                                                                             }
-                                                                            foreach (var files in datesubdir.GetFiles("*.*", SearchOption.AllDirectories))
+                                                                            foreach (var file in datesubdir.GetFiles("*.*", SearchOption.AllDirectories))
                                                                             {
-                                                                                files.Delete();
+                                                                                file.Delete();
                                                                             }
                                                                             datesubdir.Delete();
                                                                         }
-                                                                        foreach (var files in mediasubdir.GetFiles("*.*", SearchOption.AllDirectories))
+                                                                        foreach (var file in mediasubdir.GetFiles("*.*", SearchOption.AllDirectories))
                                                                         {
-                                                                            files.Delete();
+                                                                            file.Delete();
                                                                         }
 
                                                                     }
@@ -866,15 +866,15 @@ namespace Allania.BodyCam.Sync
                                                                     {
                                                                         foreach (var datesubdir in mediasubdir.GetDirectories())
                                                                         {
-                                                                            foreach (var files in datesubdir.GetFiles("*.*", SearchOption.AllDirectories))
+                                                                            foreach (var file in datesubdir.GetFiles("*.*", SearchOption.AllDirectories))
                                                                             {
-                                                                                files.Delete();
+                                                                                file.Delete();
                                                                             }
                                                                             datesubdir.Delete();
                                                                         }
-                                                                        foreach (var files in mediasubdir.GetFiles("*.*", SearchOption.AllDirectories))
+                                                                        foreach (var file in mediasubdir.GetFiles("*.*", SearchOption.AllDirectories))
                                                                         {
-                                                                            files.Delete();
+                                                                            file.Delete();
                                                                         }
                                                                     }
 
