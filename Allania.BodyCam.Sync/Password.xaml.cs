@@ -43,7 +43,7 @@ namespace Allania.BodyCam.Sync
             // password.
             if (adminPassword.Password == "")
             {
-                MessageDialog m = new MessageDialog("Please enter password.", "", MessageImageUri.Warning, this);
+                new MessageDialog("Please enter password.", "", MessageImageUri.Warning, this);
             }
             else
             {
@@ -51,7 +51,7 @@ namespace Allania.BodyCam.Sync
                 // that key is absent, the lookup yields null and no typed password can match.
                 if (adminPassword.Password != appSettings["AdminPassword"])
                 {
-                    MessageDialog m = new MessageDialog("Incorrect password.Please try again.", "", MessageImageUri.Warning, this);
+                    new MessageDialog("Incorrect password.Please try again.", "", MessageImageUri.Warning, this);
                 }
                 else
                 {

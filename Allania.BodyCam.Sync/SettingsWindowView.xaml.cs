@@ -49,7 +49,7 @@ namespace Allania.BodyCam.Sync
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            object button = base.Template.FindName("ContentFrame", this);
+            base.Template.FindName("ContentFrame", this);
         }
         /// <summary>
         /// Event : clear all the text log files
@@ -71,11 +71,11 @@ namespace Allania.BodyCam.Sync
                         File.Delete(fileInfo.FullName);
                     }
                 }
-                MessageDialog m = new MessageDialog("All log files cleared!", "", MessageImageUri.Success, this);
+                new MessageDialog("All log files cleared!", "", MessageImageUri.Success, this);
             }
             catch(Exception ex)
             {
-                MessageDialog m = new MessageDialog(ex.Message, "", MessageImageUri.Warning, this);
+                new MessageDialog(ex.Message, "", MessageImageUri.Warning, this);
             }
             
         }
@@ -95,11 +95,11 @@ namespace Allania.BodyCam.Sync
 
             if (AddUpdateAppSettings(settingModel))
             {
-                MessageDialog m = new MessageDialog("Setting saved successful!", "", MessageImageUri.Success, this);
+                new MessageDialog("Setting saved successful!", "", MessageImageUri.Success, this);
             }
             else
             {
-                MessageDialog m = new MessageDialog("Unable to save settings! Please try again later", "", MessageImageUri.Warning, this);
+                new MessageDialog("Unable to save settings! Please try again later", "", MessageImageUri.Warning, this);
             }
         }
         

@@ -89,14 +89,14 @@ namespace Allania.BodyCam.Sync
                 }
 
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "All log files cleared!");
-                MessageDialog md = new MessageDialog("All log files cleared!", "", MessageImageUri.Success, Window.GetWindow(this));
+                new MessageDialog("All log files cleared!", "", MessageImageUri.Success, Window.GetWindow(this));
 
             }
             catch (Exception exception)
             {
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Error, "Error " + " ClearLogFile " + exception.Message);
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Error, "STACKTRACE : " + exception.StackTrace);
-                MessageDialog md = new MessageDialog(exception.Message, "", MessageImageUri.Error, Window.GetWindow(this));
+                new MessageDialog(exception.Message, "", MessageImageUri.Error, Window.GetWindow(this));
             }
         }
 
@@ -114,7 +114,7 @@ namespace Allania.BodyCam.Sync
             if (textBox_EncodeString.Text == "")
             {
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "EncodeString is null");
-                MessageDialog md = new MessageDialog("Please enter connection string!", "", MessageImageUri.Warning, Window.GetWindow(this));
+                new MessageDialog("Please enter connection string!", "", MessageImageUri.Warning, Window.GetWindow(this));
                 return;
             }
 
@@ -125,19 +125,19 @@ namespace Allania.BodyCam.Sync
                 {
                     configurationManager.SaveConfiguration(textBox_EncodeString.Text);
                     Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Connection settings updated!");
-                    MessageDialog md = new MessageDialog("Connection settings updated!", "", MessageImageUri.Success, Window.GetWindow(this));
+                    new MessageDialog("Connection settings updated!", "", MessageImageUri.Success, Window.GetWindow(this));
                 }
                 else
                 {
                     Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Invalid format!");
-                    MessageDialog md = new MessageDialog("Invalid format!", "", MessageImageUri.Warning, Window.GetWindow(this));
+                    new MessageDialog("Invalid format!", "", MessageImageUri.Warning, Window.GetWindow(this));
                 }
             }
             catch (Exception ex)
             {
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Error, "Error " + " Save Connection setting " + ex.Message);
                 Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Error, "STACKTRACE : " + ex.StackTrace);
-                MessageDialog md = new MessageDialog("You not have priviledge to save configuration!", "", MessageImageUri.Error, Window.GetWindow(this));
+                new MessageDialog("You not have priviledge to save configuration!", "", MessageImageUri.Error, Window.GetWindow(this));
             }
         }
 
@@ -167,12 +167,12 @@ namespace Allania.BodyCam.Sync
                 if (AddUpdateAppSettings(appSettings))
                 {
                     Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Settings updated successfully!");
-                    MessageDialog md = new MessageDialog("Settings updated successfully!", "", MessageImageUri.Success, Window.GetWindow(this));
+                    new MessageDialog("Settings updated successfully!", "", MessageImageUri.Success, Window.GetWindow(this));
                 }
                 else
                 {
                     Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Unable to save settings");
-                    MessageDialog md = new MessageDialog("Unable to save settings", "", MessageImageUri.Warning, Window.GetWindow(this));
+                    new MessageDialog("Unable to save settings", "", MessageImageUri.Warning, Window.GetWindow(this));
                 }
             }
             catch (Exception exception)
