@@ -33,7 +33,7 @@ namespace Adb.Commander20.Commands
 
         public static Commander20Command Login
         {
-            get { return new Commander20Command("--start {\"type\": \"login\", \"msg\": {\"name\": \"admin\", \"password\": \"123456\"}}--end"); }
+            get { return new Commander20Command("--start {\"type\": \"login\", \"msg\": {\"name\": \"admin\", \"password\": \"" + PASSWORD + "\"}}--end"); }
         }
 
         public static Commander20Command MountUsb
