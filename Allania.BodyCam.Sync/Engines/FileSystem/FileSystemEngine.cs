@@ -80,7 +80,6 @@ namespace Allania.BodyCam.Sync.Engines.FileSystem
         {
             var appSettings = ConfigurationManager.AppSettings;
             Log4NetEngine.WriteLog4Net(Log4NetEngine.LogType.Info, "Get storage path");
-            // The returned value never includes StorageDrive.
             string targetPath = appSettings["StorageDrive"];
             // No separator is added, so StorageDrive must end with a backslash, e.g. "D:\" gives
             // "D:\BODYCAM_FILES".
